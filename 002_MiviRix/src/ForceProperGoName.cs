@@ -1,0 +1,7 @@
+/// <summary>
+/// Marker attribute with no members of its own.
+/// </summary>
+public class ForceProperGoName : UnityEngine.PropertyAttribute
+{
+
+}
