@@ -1,4 +1,3 @@
-using Assets.MiviRix;
 using VelriTo;
 using UnityEngine;
 

@@ -67,6 +67,12 @@ namespace ClinicalLayer
             }
         }
 
+        void Start()
+        {
+            // Subscribes to the source of the mode the recorder starts in.
+            currentRecordingSourceMode = m_currentRecordingSourceMode;
+        }
+
         float frameTime
         {
             get

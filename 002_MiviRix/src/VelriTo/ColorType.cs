@@ -1,0 +1,4 @@
+namespace VelriTo
+{
+    public enum ColorType { Black, Red, Blue, Green, Yellow, White, Grey, Brown, DarkBrown, Pink }
+}
