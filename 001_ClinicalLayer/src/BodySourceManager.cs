@@ -5,7 +5,7 @@ using Windows.Kinect;
 
 /// <summary>
 /// Reads the Kinect's body frames each frame and hands them to the subscribed sensors, with the
-/// floor plane and the rotation that levels it.
+/// floor plane and the sensor's tilt against it.
 /// </summary>
 public class BodySourceManager : MonoBehaviour
 {
@@ -31,6 +31,10 @@ public class BodySourceManager : MonoBehaviour
     }
 
     public Windows.Kinect.Vector4 floorPlane;
+    /// <summary>
+    /// Turns up to the floor's normal; the sensor levels body positions with its inverse
+    /// (posAdjuster).
+    /// </summary>
     public Quaternion floorAdjustmentQuat = Quaternion.identity;
     /// <summary>
     /// The sensor reports no head rotation, so the head follows the neck of the first tracked body.
@@ -86,7 +90,7 @@ public class BodySourceManager : MonoBehaviour
         // The plane's normal, in Unity's space as the sensor turns positions into it (z flipped).
         Vector3 floorNormal = new Vector3(floorPlane.X, floorPlane.Y, -floorPlane.Z);
         floorAdjustmentQuat = floorNormal.sqrMagnitude > 0f
-            ? Quaternion.AngleAxis(Vector3.Angle(floorNormal, Vector3.up), Vector3.Cross(floorNormal, Vector3.up))
+            ? Quaternion.AngleAxis(Vector3.Angle(Vector3.up, floorNormal), Vector3.Cross(Vector3.up, floorNormal))
             : Quaternion.identity;
 
         foreach (Body body in bodies)

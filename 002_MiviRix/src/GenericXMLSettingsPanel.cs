@@ -62,8 +62,8 @@ public class GenericSettingsPanel : MonoBehaviour
             keyLogger = VelriTo.InvokeAction.Invoke(delegate { return Input.GetKeyUp(key); },
                 delegate
                 {
-                    Refresh();
                     gameObject.SetActive(!gameObject.activeSelf);
+                    Refresh();
                     Debug.Log("toimin");
                 }, true, true);
         }

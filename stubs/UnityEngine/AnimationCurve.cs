@@ -23,9 +23,10 @@ namespace UnityEngine
         public float outTangent { get; set; }
     }
 
+    [Serializable]
     public class AnimationCurve
     {
-        Keyframe[] m_Keys = new Keyframe[0];
+        [SerializeField] Keyframe[] m_Keys = new Keyframe[0];
 
         public AnimationCurve()
         {

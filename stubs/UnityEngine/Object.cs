@@ -70,7 +70,7 @@ namespace UnityEngine
                 var copy = Cloner.Clone(sourceGo, null, false);
                 return Cloner.Counterpart(original, sourceGo, copy);
             }
-            var clone = (T)original.MemberwiseClone();
+            var clone = original is Material material ? (T)(Object)new Material(material) : (T)original.MemberwiseClone();
             clone.name = original.name + "(Clone)";
             return clone;
         }

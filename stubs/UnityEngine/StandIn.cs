@@ -25,8 +25,17 @@ namespace UnityEngine
         /// <summary>Content built when a scene of that name loads.</summary>
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
 
-        /// <summary>What Resources.Load returns for that path.</summary>
-        public static void RegisterResource(string path, Object asset) => resources[path] = asset;
+        /// <summary>
+        /// What Resources.Load returns for that path. A game object becomes an asset: it leaves
+        /// the scenes, so it gets no messages, is not found and no load removes it.
+        /// </summary>
+        public static void RegisterResource(string path, Object asset)
+        {
+            resources[path] = asset;
+            var go = asset as GameObject ?? (asset as Component)?.gameObject;
+            if (go != null)
+                foreach (var t in go.GetComponentsInChildren<Transform>(true)) gameObjects.Remove(t.gameObject);
+        }
 
         public static void Press(KeyCode key) { Input.held.Add(key); Input.down.Add(key); }
         public static void Release(KeyCode key) { Input.held.Remove(key); Input.up.Add(key); }
@@ -99,7 +108,7 @@ namespace UnityEngine
         {
             foreach (var b in LiveBehaviours().Where(b => !b.started).ToList())
             {
-                if (b.destroyed || b.started) continue;
+                if (b.destroyed || b.started || !b.enabled || !b.gameObject.activeInHierarchy) continue;
                 b.started = true;
                 Call(b, "Start");
             }

@@ -6,7 +6,8 @@ using Windows.Kinect;
 namespace ClinicalLayer
 {
     /// <summary>
-    /// One bar per joint, as high as its compliance and coloured by it; ignored joints have none.
+    /// One bar per joint, as high as its compliance and coloured by it; ignored joints and the root
+    /// have none.
     /// </summary>
     public class JointComplianceBars : MonoBehaviour
     {
@@ -24,7 +25,8 @@ namespace ClinicalLayer
             }
             for (int i = 0; i < compliance.Length; i++)
             {
-                bars[i].gameObject.SetActive(compliance[i] != -501);
+                // No bone ends at SpineBase, the root, so it is never scored and gets no bar.
+                bars[i].gameObject.SetActive(i != (int)JointType.SpineBase && compliance[i] != -501);
                 RectTransform bar = (RectTransform)bars[i].transform;
                 bar.anchorMin = new Vector2((float)i / compliance.Length, 0);
                 bar.anchorMax = new Vector2((float)(i + 1) / compliance.Length, Mathf.Clamp01(compliance[i]));

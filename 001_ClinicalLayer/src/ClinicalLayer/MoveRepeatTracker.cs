@@ -486,6 +486,7 @@ namespace ClinicalLayer
             if (usePurkkaCooldown)
             {
                 currentSpeed = 0;
+                StartCoroutine(CoolDown());
             }
         }
 

@@ -120,7 +120,7 @@ namespace ClinicalLayer
 			currentlyPlayingBack = move;
             // The move must be set before the frame is reset, or the setter rejects it as nothing
             // playing.
-            currentFrameNumber = 0;
+            SetFrame(0);
             frameRate = move.frameRate;
         }
 
@@ -167,7 +167,7 @@ namespace ClinicalLayer
         public void Stop()
         {
             playing = false;
-            currentFrameNumber = 0;
+            SetFrame(0);
         }
 
         //load anim file from an array of bytes

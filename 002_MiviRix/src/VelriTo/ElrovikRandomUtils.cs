@@ -177,9 +177,9 @@ namespace VelriTo
             yield return null;
             for (int i = 2; i < mesh.triangles.Length; i += 3)
             {
-                ShowNotification(mesh.vertices[i], (i) + "", time, Color.yellow, moveold: null);
-                ShowNotification(mesh.vertices[i - 1], (i - 1) + "", time, Color.yellow, moveold: null);
-                ShowNotification(mesh.vertices[i - 2], (i - 2) + "", time, Color.yellow, moveold: null);
+                ShowNotification(mesh.vertices[mesh.triangles[i]], (i) + "", time, Color.yellow, moveold: null);
+                ShowNotification(mesh.vertices[mesh.triangles[i - 1]], (i - 1) + "", time, Color.yellow, moveold: null);
+                ShowNotification(mesh.vertices[mesh.triangles[i - 2]], (i - 2) + "", time, Color.yellow, moveold: null);
                 yield return null;
             }
         }

@@ -39,7 +39,8 @@ namespace VelriTo
     public static class InvokeAction
     {
         /// <summary>
-        /// Runs action on each frame when returns true; without repeat, only the first time.
+        /// Runs action on each frame when returns true, checked from the next frame on; without
+        /// repeat, only the first time.
         /// </summary>
         public static ActionTaskHandler Invoke(Func<bool> when, Action action, bool repeat, bool dontDestroyOnLoad)
         {
@@ -73,12 +74,14 @@ namespace VelriTo
         {
             do
             {
+                // Never inside Invoke: the caller holds the handler before the action can run
+                // (GenericSettingsPanel's action makes a new handler while it holds none).
+                yield return null;
                 while (!when())
                 {
                     yield return null;
                 }
                 action();
-                yield return null;
             } while (repeat);
         }
 
