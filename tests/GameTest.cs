@@ -102,10 +102,9 @@ public abstract class GameTest : StandInTest, IDisposable
         Make<PersistentSceneLoader>("loader");
     });
 
-    /// <summary>A prefab under a Resources folder, kept across scene loads as an asset is.</summary>
+    /// <summary>A prefab under a Resources folder.</summary>
     protected static T Prefab<T>(string path, T root) where T : Component
     {
-        UnityEngine.Object.DontDestroyOnLoad(root);
         StandIn.RegisterResource(path, root.gameObject);
         return root;
     }

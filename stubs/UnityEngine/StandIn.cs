@@ -49,7 +49,6 @@ namespace UnityEngine
 
         public static void Frame(float deltaTime = 1f / 60f)
         {
-            Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.frameCount++;
