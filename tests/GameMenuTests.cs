@@ -66,4 +66,24 @@ public class GameMenuTests : GameTest
         Tap(KeyCode.F1);
         Assert.Equal("mainmenu", Active);
     }
+
+    [Fact]
+    public void YFlipsTheLayerSkipEveryFrameHeldAndButtonsLoadTheirScenes()
+    {
+        StandIn.Press(KeyCode.Y);
+        Frame();
+        Assert.True(ExtraGuffSceneLoader.skipextra1);
+        Frame();
+        Assert.False(ExtraGuffSceneLoader.skipextra1);
+        StandIn.Release(KeyCode.Y);
+
+        var menu = Object.FindObjectOfType<HIWTHIMainMenu>();
+        menu.StartKimmoke();
+        Frame();
+        Assert.Equal("kimmoklevel0", Active);
+        Load("mainmenu");
+        Object.FindObjectOfType<HIWTHIMainMenu>().StartConsol();
+        Frame();
+        Assert.Equal("konsl", Active);
+    }
 }

@@ -174,4 +174,33 @@ public class GameNoWayHomeTests : GameTest
         Assert.Equal(new Vector3(7, 8, 9), restored.position);
         Assert.Equal(Quaternion.Euler(10, 20, 0), Camera.main.transform.rotation);
     }
+
+    [Fact]
+    public void CheatPosBounceOffAndHomeEscapeActOnThePlayerAndAnimator()
+    {
+        var player = Actor(new Vector3(5, 5, 5));
+        var cheat = Make<CheatPos>("cheatpos", new Vector3(1, 2, 3));
+        StandIn.Press(KeyCode.C);
+        Frame();
+        Assert.Equal(new Vector3(5, 5, 5), player.transform.position); // C alone does nothing
+        StandIn.Release(KeyCode.C);
+        StandIn.Press(KeyCode.Home);
+        Frame();
+        StandIn.Press(KeyCode.C);
+        Frame();
+        Assert.Equal(cheat.transform.position, player.transform.position);
+
+        var wall = Make<BounceOff>("wall");
+        var hit = new Collision { collider = player, contacts = new[] { new ContactPoint { normal = Vector3.right } } };
+        wall.SendMessage("OnCollisionEnter", hit);
+        Assert.Equal(Vector3.left, player.attachedRigidbody.velocity);
+        player.attachedRigidbody.velocity = Vector3.zero;
+        wall.SendMessage("OnCollisionEnter", new Collision { collider = Make<BoxCollider>("crate"), contacts = hit.contacts });
+        Assert.Equal(Vector3.zero, player.attachedRigidbody.velocity);
+
+        var home = Make<HomeEscape>("home");
+        home.Anim = Add<Animator>(home);
+        home.SetPlace(2);
+        Assert.Equal(2, home.Anim.parameters[Animator.StringToHash("Place")]);
+    }
 }
