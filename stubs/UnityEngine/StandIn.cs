@@ -19,7 +19,6 @@ namespace UnityEngine
         internal static List<(MonoBehaviour target, string method, float at)> invokes = new List<(MonoBehaviour, string, float)>();
         internal static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static Dictionary<string, Object> resources = new Dictionary<string, Object>();
-        internal static List<Action> endOfFrame = new List<Action>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 
         /// <summary>Content built when a scene of that name loads.</summary>
@@ -65,7 +64,6 @@ namespace UnityEngine
             Resume(r => r.Ready());
             ForEachBehaviour("LateUpdate");
             Resume(r => r.waiting is WaitForEndOfFrame);
-            foreach (var a in endOfFrame.ToList()) { endOfFrame.Remove(a); a(); }
             foreach (var o in pendingDestroys.ToList()) DestroyImmediateQueued(o);
             pendingDestroys.Clear();
             SceneManager.ProcessPending();
@@ -90,7 +88,6 @@ namespace UnityEngine
             invokes.Clear();
             scenes.Clear();
             resources.Clear();
-            endOfFrame.Clear();
             SceneManager.ResetScenes();
             Input.held.Clear(); Input.down.Clear(); Input.up.Clear();
             Input.inputString = "";
