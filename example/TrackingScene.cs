@@ -41,6 +41,8 @@ public class TrackingScene
     public const float FrameTime = 1f / 30f;
     /// <summary>Seconds the person takes to raise the right arm and lower it again.</summary>
     public const float ArmCycle = 2f;
+    /// <summary>How far, in degrees, the person raises the right arm.</summary>
+    public float armReach = 90f;
 
     public Body body = new Body { IsTracked = true, TrackingId = 7 };
     public BodySourceManager manager;
@@ -131,12 +133,12 @@ public class TrackingScene
     }
 
     /// <summary>
-    /// The person raises the right arm sideways to 90 degrees and lowers it at an even pace, once
-    /// per ArmCycle.
+    /// The person raises the right arm sideways to armReach degrees and lowers it at an even pace,
+    /// once per ArmCycle.
     /// </summary>
     public void PoseArm(float time)
     {
-        float angle = 180f * Mathf.Abs(time / ArmCycle - Mathf.FloorToInt(time / ArmCycle + 0.5f));
+        float angle = 2 * armReach * Mathf.Abs(time / ArmCycle - Mathf.FloorToInt(time / ArmCycle + 0.5f));
         var q = Quaternion.AngleAxis(angle, Vector3.forward);
         var orientation = new JointOrientation { Orientation = new Windows.Kinect.Vector4 { X = q.x, Y = q.y, Z = q.z, W = q.w } };
         body.JointOrientations[JointType.ElbowRight] = orientation;

@@ -269,8 +269,12 @@ namespace ClinicalLayer
             if (justGotNewFrame)
             {
                 // Frames are stored only once per received frame, so updates between frames add no
-                // duplicates; CalculateLastRepeatError uses them.
-                lastRepeatUserFrames.Add(bodyOrientationFrameBuffer);
+                // duplicates; CalculateLastRepeatError uses them. The joint array is copied, as the
+                // source overwrites its buffer in place.
+                BodyOrientationFrame userFrame = bodyOrientationFrameBuffer;
+                userFrame.jointFrames = new JointFrame[25];
+                Array.Copy(bodyOrientationFrameBuffer.jointFrames, userFrame.jointFrames, 25);
+                lastRepeatUserFrames.Add(userFrame);
             }
 
             justGotNewFrame = false;
