@@ -35,19 +35,29 @@ public class MiviRixViewTests : StandInTest
 
     static Dictionary<string, RectTransform> Cells(TierHierarchy view) => view.instantiatedNodes.ToDictionary(n => n.text.text, n => n.rectTrasform);
 
+    static Vector2 Mid(RectTransform r) => (r.anchorMin + r.anchorMax) * 0.5f;
+
     [Fact]
-    public void TierHierarchyLaysThreeDependentItemsOnThreeTiersWithLines()
+    public void TierHierarchyLaysDependentItemsOnTiersWithLinesBetweenTheirCells()
     {
-        var c = new Node { name = "C" };
-        var b = new Node { name = "B", deps = { c } };
-        var view = Hierarchy(false, new Node { name = "A", deps = { b } }, b, c);
+        var (c, e) = (new Node { name = "C" }, new Node { name = "E" });
+        var b = new Node { name = "B", deps = { c, e } };
+        var view = Hierarchy(false, new Node { name = "A", deps = { b } }, b, c, e);
         var cells = Cells(view);
         Assert.Equal(new[] { 0f, 1 / 3f, 2 / 3f }, new[] { "C", "B", "A" }.Select(n => cells[n].anchorMin.y));
+        Assert.Equal(new Vector2(0.75f, 1 / 6f), Mid(cells["E"]));
         Assert.Equal(Color.red, cells["A"].GetComponent<Image>().color);
-        Assert.Equal(new[] { "line: B -> C", "line: A -> B" }, view.lineCloneList.Select(l => l.name));
-        Assert.Equal(new Vector2(0.5f, 0.5f), ((RectTransform)view.lineCloneList[1].transform).anchorMax);
+        Assert.Equal(new[] { "line: B -> C", "line: B -> E", "line: A -> B" }, view.lineCloneList.Select(l => l.name));
         StandIn.Frame();
-        Assert.Equal(4, view.lineCloneList[1].canvasRenderer.mesh.vertices.Length);
+        // Each line runs from the needing cell's centre to the needed one's, in the 100-unit view.
+        foreach (var line in view.lineCloneList)
+        {
+            var ends = line.name.Substring("line: ".Length).Split(" -> ");
+            var v = line.canvasRenderer.mesh.vertices;
+            var drawn = (v[2] + v[3]) * 0.5f - (v[0] + v[1]) * 0.5f;
+            var between = ((Vector3)Mid(cells[ends[1]]) - Mid(cells[ends[0]])) * 100;
+            Assert.True((drawn - between).magnitude < 0.01f, line.name + ": " + drawn + " vs " + between);
+        }
     }
 
     [Fact]

@@ -154,14 +154,14 @@ namespace VelriTo
         {
             Vector3[] corners = new Vector3[4];
             rectTransform.GetWorldCorners(corners);
-            return Vector3.Distance(corners[0], corners[3]);
+            return Vector3.Dot(corners[3] - corners[0], rectTransform.right);
         }
 
         public static float GetWorldHeight(this RectTransform rectTransform)
         {
             Vector3[] corners = new Vector3[4];
             rectTransform.GetWorldCorners(corners);
-            return Vector3.Distance(corners[0], corners[1]);
+            return Vector3.Dot(corners[1] - corners[0], rectTransform.up);
         }
 
         public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
