@@ -13,10 +13,17 @@ public class iTween : MonoBehaviour
         tween.StartCoroutine(tween.Fade(color, time));
     }
 
-    /// <summary>Shakes the object's position by up to amount, easing out, then puts it back.</summary>
+    bool shaking;
+
+    /// <summary>
+    /// Shakes the object's position by up to amount, easing out, then puts it back. While a shake
+    /// runs, a new one is not started, so the object returns to where it was before the first.
+    /// </summary>
     public static void ShakePosition(GameObject target, Vector3 amount, float time)
     {
+        if (target.GetComponents<iTween>().Any(t => t.shaking)) return;
         var tween = target.AddComponent<iTween>();
+        tween.shaking = true;
         tween.StartCoroutine(tween.Shake(amount, time));
     }
 

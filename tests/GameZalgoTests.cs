@@ -7,7 +7,8 @@ public class GameZalgoTests : GameTest
     [Fact]
     public void SecretEscapeRunsToneThenMicReplayThenHallucinationsForThirtySeconds()
     {
-        MainCam();
+        var place = new Vector3(0, 1, -10);
+        MainCam().transform.position = place;
         for (int i = 0; i < 5; i++) Make<MeshRenderer>("prop" + i);
         var zalgo = Make<Zalgo>("zalgo");
         zalgo.clibb = new AudioClip();
@@ -43,5 +44,9 @@ public class GameZalgoTests : GameTest
         int hallucinations = Object.FindObjectsOfType<Rigidbody2D>().Length;
         StandIn.Run(3f);
         Assert.Equal(hallucinations, Object.FindObjectsOfType<Rigidbody2D>().Length);
+        // The camera's shakes have ended, and it is back in its place.
+        StandIn.Run(2f);
+        Assert.Null(Camera.main.GetComponent<iTween>());
+        Assert.Equal(place, Camera.main.transform.position);
     }
 }
