@@ -98,7 +98,7 @@ public class TrackingScene
         posAdjuster.SetParent(rotAdjuster);
         var posRef = new GameObject("posRef").transform;
         posRef.SetParent(posAdjuster);
-        BuildRig("sensor rig").transform.SetParent(sensorObject.transform);
+        BuildRig("sensor rig").transform.SetParent(rotAdjuster);
         scene.sensor = sensorObject.AddComponent<KinectBodyOrientationSensor>();
         scene.sensor.rotAdjuster = rotAdjuster;
         scene.sensor.posAdjuster = posAdjuster;

@@ -111,7 +111,7 @@ public class KinectLiveAvatarTests : StandInTest
     }
 
     [Fact]
-    public void TiltedFloorPlaneStillPutsTheRootOnTheFloor()
+    public void TiltedFloorPlaneStillPutsTheRootOnTheFloorAndTheBodyUpright()
     {
         var scene = TrackingScene.Build();
         scene.avatar.moveRoot = true;
@@ -122,8 +122,14 @@ public class KinectLiveAvatarTests : StandInTest
         var pelvis = new Vector3(0.3f, 0.91f - height, 2.5f);
         scene.body.Joints[JointType.SpineBase] = new Windows.Kinect.Joint { Position = new CameraSpacePoint { X = pelvis.x, Y = Vector3.Dot(pelvis, up), Z = Vector3.Dot(pelvis, ahead) } };
         var floor = new Windows.Kinect.Vector4 { Y = up.y, Z = ahead.y, W = height };
+        // The person stands upright: the sensor sees every bone turned by its own pitch.
+        var pitch = Quaternion.AngleAxis(-20, Vector3.right);
+        foreach (JointType j in System.Enum.GetValues(typeof(JointType)))
+            scene.body.JointOrientations[j] = new JointOrientation { Orientation = new Windows.Kinect.Vector4 { X = pitch.x, Y = pitch.y, Z = pitch.z, W = pitch.w } };
 
-        KinectHost.Deliver(3, floor, new[] { scene.body });
+        KinectHost.Deliver(30, floor, new[] { scene.body });
         Assert.InRange(Vector3.Distance(scene.avatar.transform.position, new Vector3(0.3f, 0, -2.5f)), 0f, 0.01f);
+        var spine = scene.avatar.jointsByChild[JointType.SpineMid];
+        Assert.InRange(Vector3.Angle(spine.childJoint.transform.position - spine.transform.position, Vector3.up), 0f, 0.5f);
     }
 }
