@@ -121,7 +121,7 @@ namespace UnityEngine
         public Vector2 mainTextureScale = Vector2.one;
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public Material(Shader shader) { }
-        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; floats = new Dictionary<string, float>(source.floats); }
+        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; mainTextureScale = source.mainTextureScale; floats = new Dictionary<string, float>(source.floats); }
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
     }
@@ -231,7 +231,7 @@ namespace UnityEngine
 
     public static class Microphone
     {
-        static readonly HashSet<string> recording = new HashSet<string>();
+        internal static readonly HashSet<string> recording = new HashSet<string>();
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
             recording.Add(deviceName);

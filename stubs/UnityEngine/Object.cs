@@ -105,7 +105,7 @@ namespace UnityEngine
         internal GameObject(string name, bool bare)
         {
             this.name = name;
-            m_scene = SceneManager.GetActiveScene();
+            m_scene = SceneManager.sceneBeingBuilt ?? SceneManager.GetActiveScene();
             StandIn.gameObjects.Add(this);
         }
 

@@ -48,7 +48,7 @@ namespace UnityEngine
         public static bool isMobilePlatform => false;
         /// <summary>Set by the host; ExportUvLayout writes one level above it.</summary>
         public static string dataPath { get; set; } = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "Assets");
-        public static bool quitRequested { get; private set; }
+        public static bool quitRequested { get; internal set; }
         public static int loadedLevel => SceneManager.GetActiveScene().buildIndex;
         public static void LoadLevel(int index) => SceneManager.LoadScene(SceneManager.NameOf(index));
         public static void Quit() => quitRequested = true;

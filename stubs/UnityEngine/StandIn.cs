@@ -94,6 +94,9 @@ namespace UnityEngine
             Input.touches = new Touch[0];
             Input.acceleration = Vector3.zero;
             Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0; Time.timeScale = 1;
+            Microphone.recording.Clear();
+            Application.quitRequested = false;
+            RenderSettings.skybox = new Material((Shader)null) { name = "Skybox" };
         }
 
         static IEnumerable<Behaviour> LiveBehaviours() =>
@@ -143,7 +146,7 @@ namespace UnityEngine
         }
 
         static IEnumerable<Behaviour> AllBehaviours(Transform t) =>
-            t.gameObject.components.OfType<Behaviour>().ToList().Concat(t.children.ToList().SelectMany(AllBehaviours));
+            t.gameObject.components.OfType<Behaviour>().ToList().Concat(t.children.Where(c => c.gameObject.activeSelf).ToList().SelectMany(AllBehaviours));
 
         internal static MethodInfo FindMethod(Type type, string name, int args)
         {
@@ -224,7 +227,7 @@ namespace UnityEngine
                 switch (waiting)
                 {
                     case null: return startedFrame < Time.frameCount;
-                    case WaitForSeconds _: return Time.time >= resumeAt - 1e-5f;
+                    case WaitForSeconds _: return startedFrame < Time.frameCount && Time.time >= resumeAt - 1e-5f;
                     case Coroutine c: return c.done;
                     case AsyncOperation op: return op.isDone;
                     case WWW www: return www.isDone;
