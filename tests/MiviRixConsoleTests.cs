@@ -143,6 +143,7 @@ public class MiviRixConsoleTests : StandInTest
     public void SettingsPanelAdjustsClassSavesResetsAndClears()
     {
         var panel = Mivi.Go("settings").AddComponent<GenericSettingsPanel>();
+        panel.transform.localScale = Vector3.one * 0.5f; // a scaled canvas: rows keep the template's size
         panel.createStandardButtons = true;
         var row = panel.settingTemplate = Mivi.Add<Setting>(panel.gameObject, "row");
         row.text = Mivi.Add<Text>(row.gameObject);
@@ -161,6 +162,7 @@ public class MiviRixConsoleTests : StandInTest
         Assert.Equal((true, 5, 1), (panel.gameObject.activeSelf, panel.clones.Count, GameObject.FindObjectsOfType<VelriTo.ActionTaskHandler>().Length));
         var speed = Row(panel, "miviSpeed");
         Assert.Equal((0.25f, "miviSpeed: 12.5"), (speed.slider.value, speed.text.text));
+        Assert.Equal(row.transform.localScale, speed.transform.localScale);
         speed.slider.value = 1;
         speed.SendMessage("SliderChange");
         Assert.Equal(("miviSpeed: 20", 20f), (speed.text.text, tuning.miviSpeed));

@@ -76,23 +76,29 @@ namespace VelriTo
         }
 
         /// <summary>
-        /// Clones template under parent and adds the clone to list.
+        /// Clones template under parent, with the template's local position, rotation and scale,
+        /// and adds the clone to list. Callers pass the template's own parent, where keeping the
+        /// world pose (worldPositionStays) comes to the same.
         /// </summary>
         public static T DoTheStandardCloningThing<T>(T template, List<T> list, Transform parent, bool worldPositionStays = false) where T : Component
         {
-            T clone = Object.Instantiate(template);
-            clone.transform.SetParent(parent, worldPositionStays);
+            T clone = Object.Instantiate(template, parent);
             list.Add(clone);
             return clone;
         }
 
-        public static void DrawDebugPoint(Vector3 position, Color color = default, float radius = 0.1f, bool drawPoint = false)
+        /// <summary>
+        /// Draws three crossed lines of the given radius, white unless a colour is given; drawPoint
+        /// adds a sphere of that radius.
+        /// </summary>
+        public static void DrawDebugPoint(Vector3 position, Color? color = null, float radius = 0.1f, bool drawPoint = false)
         {
-            Debug.DrawLine(position - Vector3.right * radius, position + Vector3.right * radius, color);
-            Debug.DrawLine(position - Vector3.up * radius, position + Vector3.up * radius, color);
-            Debug.DrawLine(position - Vector3.forward * radius, position + Vector3.forward * radius, color);
+            Color c = color ?? Color.white;
+            Debug.DrawLine(position - Vector3.right * radius, position + Vector3.right * radius, c);
+            Debug.DrawLine(position - Vector3.up * radius, position + Vector3.up * radius, c);
+            Debug.DrawLine(position - Vector3.forward * radius, position + Vector3.forward * radius, c);
             if (drawPoint)
-                DebugDraw.Sphere(position, radius, color, "debug point");
+                DebugDraw.Sphere(position, radius * 2, c, "debug point");
         }
 
         public static void DrawDebugLineBox(Bounds bounds, float time, Color color)
