@@ -32,8 +32,8 @@ public static class Program
                 Console.WriteLine("Average deviation: " + score.avgDeviationAngle.ToString("0.00") + " degrees over " + score.frameSpecificDeviationAngles.Length + " move frames");
                 return 0;
             case "bvh" when args.Length == 3:
-                var importer = new GameObject("BVHImporter").AddComponent<BVHImporter>();
-                importer.mappingFile = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "BVHJointMapping.txt")));
+                // The shipped mapping file is the importer's Resources asset.
+                StandIn.RegisterResource("BVHJointMapping", new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "BVHJointMapping.txt"))));
                 var move = BVHImporter.ImportAndConvertToMove(args[1]);
                 File.WriteAllText(args[2], move.ToJSON());
                 Console.WriteLine("Imported " + move.lenghtInFrames + " frames at " + move.frameRate.ToString("0.##") + " fps to " + args[2]);

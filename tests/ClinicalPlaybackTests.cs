@@ -132,6 +132,8 @@ public class ClinicalPlaybackTests : StandInTest
         var path = Path.Combine(folder, "arm move.move");
         File.WriteAllBytes(path, ClinicalTestMoves.Arm(12, i => i).ToBytes(BodyOrientationFrameQuality.High));
         var repeater = new GameObject("repeater").AddComponent<MoveRepeater>();
+        // A rate set before the load gives way to the clip's 30 fps.
+        repeater.frameRate = 60;
 
         repeater.LoadClip(path);
         StandIn.Run(0.2f, 1f / 30f);

@@ -64,16 +64,17 @@ public class ClinicalTrackingTests : StandInTest
         Assert.Equal(move.lenghtInFrames, score.frameSpecificDeviationAngles.Length);
         Assert.InRange(score.avgDeviationAngle, 0f, 2f);
 
-        // A worse repeat, the arm raised only halfway, scores higher where the move's arm is up
+        // Worse repeats, the arm raised only halfway, score higher where the move's arm is up
         // (its 15th frame: the recording starts with the arm halfway up) and the same where it is
-        // down (its 45th).
+        // down (its 45th); two of them average the same as one.
         scene.armReach = 45f;
-        scene.Run(TrackingScene.ArmCycle);
+        scene.Run(2 * TrackingScene.ArmCycle);
         var worse = scene.tracker.CalculateLastRepeatError();
         Assert.InRange(score.frameSpecificDeviationAngles[15], 0f, 0.2f);
         Assert.InRange(worse.frameSpecificDeviationAngles[15], 1.7f, 2f);
         Assert.InRange(worse.frameSpecificDeviationAngles[45], 0f, 0.2f);
         Assert.True(worse.avgDeviationAngle > score.avgDeviationAngle + 0.3f);
+        Assert.Equal(worse.frameSpecificDeviationAngles.Average(), worse.avgDeviationAngle, 0.001f);
     }
 
     [Fact]

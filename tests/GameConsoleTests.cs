@@ -73,7 +73,7 @@ public class GameConsoleTests : GameTest
 
         Exit(booter, player);
         Frame(2);
-        Assert.False(levelcam.enabled || console.gameObject.activeSelf);
+        Assert.False(levelcam.enabled || console.gameObject.activeSelf || Loaded("konslevel"));
         Assert.Same(offTexture, console.screen.material.mainTexture);
     }
 
@@ -94,7 +94,7 @@ public class GameConsoleTests : GameTest
         Exit(booter, player);
         Frame(2);
         Assert.True(failed == null);
-        bootPrefab.justTexts = Enumerable.Repeat(Script(3), 30).Append(Script(40)).Append("").ToList();
+        bootPrefab.justTexts = Enumerable.Repeat(Script(3), 30).Append(Script(40)).ToList();
         Enter(booter, player);
         StandIn.Run(1.5f);
         Assert.True(Loaded("konslevel"));

@@ -68,13 +68,13 @@ public class GameMenuTests : GameTest
     }
 
     [Fact]
-    public void YFlipsTheLayerSkipEveryFrameHeldAndButtonsLoadTheirScenes()
+    public void YFlipsTheLayerSkipOncePerPressAndButtonsLoadTheirScenes()
     {
         StandIn.Press(KeyCode.Y);
         Frame();
         Assert.True(ExtraGuffSceneLoader.skipextra1);
         Frame();
-        Assert.False(ExtraGuffSceneLoader.skipextra1);
+        Assert.True(ExtraGuffSceneLoader.skipextra1);
         StandIn.Release(KeyCode.Y);
 
         var menu = Object.FindObjectOfType<HIWTHIMainMenu>();

@@ -90,14 +90,11 @@ public class KinectLiveAvatarTests : StandInTest
         KinectHost.Deliver(3, scene.body);
         Assert.True(KinectHost.Shown(scene.avatar));
 
-        // Only a single left or right flag counts as not tracked.
+        // A body clipped at a side, with another edge or not, counts as not tracked.
         scene.body.ClippedEdges = FrameEdges.Left | FrameEdges.Bottom;
         KinectHost.Deliver(2, scene.body);
-        Assert.True(KinectHost.Shown(scene.avatar));
-        scene.body.ClippedEdges = FrameEdges.Right;
-        KinectHost.Deliver(2, scene.body);
         Assert.True(KinectHost.Hidden(scene.avatar));
-        scene.body.ClippedEdges = FrameEdges.None;
+        scene.body.ClippedEdges = FrameEdges.Bottom;
         KinectHost.Deliver(2, scene.body);
         Assert.True(KinectHost.Shown(scene.avatar));
 

@@ -33,6 +33,8 @@ public class KinectRecordingTests : StandInTest
             var last = copy.GetFrame(29);
             Assert.InRange(Quaternion.Angle(last.jointFrames[(int)JointType.ElbowRight].jointRotLocal, lastArm), 0f, 0.01f);
             Assert.Equal(live.rootPosition, last.rootPosition);
+            // The spine base, which the sensor does not rotate, stays at the identity.
+            Assert.Equal(Quaternion.identity, last.jointFrames[(int)JointType.SpineBase].jointRotLocal);
             Assert.True(last.isTracking);
             Assert.Equal(new[] { (int)JointType.ElbowRight }, Enumerable.Range(0, 25).Where(j => !last.ignoredJoints[j]));
         }
@@ -55,7 +57,7 @@ public class KinectRecordingTests : StandInTest
         Steps(scene, 10);
         scene.recorder.StopRecording();
         var move = scene.recorder.currentlyRecording;
-        Assert.Equal(10, move.lenghtInFrames);
+        Assert.Equal((10, 30f), (move.lenghtInFrames, move.frameRate));
         Assert.All(move.GetFrames(), f => Assert.True(f.isTracking));
         // Without a reference body only the right wrist is scored.
         Assert.Equal(new[] { (int)JointType.WristRight }, Enumerable.Range(0, 25).Where(j => !move.GetFrame(0).ignoredJoints[j]));
@@ -67,6 +69,7 @@ public class KinectRecordingTests : StandInTest
         Steps(scene, 30);
         scene.recorder.StopRecording();
         Assert.InRange(scene.recorder.currentlyRecording.lenghtInFrames, 10, 11);
+        Assert.Equal(10f, scene.recorder.currentlyRecording.frameRate);
         Assert.All(scene.recorder.currentlyRecording.GetFrames(), f => Assert.False(f.isTracking));
     }
 }

@@ -61,8 +61,7 @@ public class BVHImporter : MonoBehaviour
 
     private string[] GetParts(string line)
     {
-        // Only leading tabs and spaces are stripped. An empty line throws when the last character
-        // is read below.
+        // Only leading tabs and spaces are stripped; an empty line gives no parts.
         while (line.Length > 0 && (line[0] == '\t' || line[0] == ' '))
         {
             line = line.Substring(1);
@@ -70,7 +69,7 @@ public class BVHImporter : MonoBehaviour
 
         // Only one trailing newline or carriage return is removed, which is enough because
         // LoadFile splits on '\n' and leaves at most a '\r'.
-        if (line[line.Length - 1] == '\n' || line[line.Length - 1] == '\r')
+        if (line.Length > 0 && (line[line.Length - 1] == '\n' || line[line.Length - 1] == '\r'))
         {
             line = line.Substring(0, line.Length - 1);
         }
@@ -209,9 +208,9 @@ public class BVHImporter : MonoBehaviour
 
             // End Site blocks have only an OFFSET line and no CHANNELS line, so they are skipped
             // when channel data is read.
-            bool isEndSite = parts[0] == "End";
+            bool isEndSite = parts.FirstOrDefault() == "End";
 
-            if (parts[0] == "ROOT" || parts[0] == "JOINT" || isEndSite) // { is on a different line
+            if (parts.FirstOrDefault() == "ROOT" || parts.FirstOrDefault() == "JOINT" || isEndSite) // { is on a different line
             {
                 var currBone = new ImportJoint();
                 currBone.sourceName = isEndSite ? "ENDSITE" : parts[1];
@@ -224,10 +223,9 @@ public class BVHImporter : MonoBehaviour
 
                 this.currLineIndex++;          // OFFSET
                 parts = this.GetParts(lines[currLineIndex]);
-                // The third line of the file is the root's OFFSET when HIERARCHY is on the first
-                // line, so the root offset is forced to zero and the root joint sits at the
-                // origin.
-                if (currLineIndex != 3)
+                // The first joint read is the root; its offset is forced to zero, so the root joint
+                // sits at the origin.
+                if (currentBVH.importJoints.Count != 0)
                     currBone.offset = new Vector3(float.Parse(parts[1]), float.Parse(parts[2]), float.Parse(parts[3])) * this.scaleModifier;
                 else
                     currBone.offset = Vector3.zero;
@@ -262,9 +260,8 @@ public class BVHImporter : MonoBehaviour
                         if (!success)
                         {
                             Debug.LogError("Channel type unknown:\n" + curChannel + curChannel + " on " + currBone.sourceName);
-                            // On an unknown channel the header read stops early, leaving
-                            // currentBVH.frameCount and frameTime unset.
-                            return;
+                            // An unknown channel stops the import.
+                            throw new Exception("Channel type unknown: " + curChannel + " on " + currBone.sourceName);
                         }
                     }
                 }
@@ -272,7 +269,7 @@ public class BVHImporter : MonoBehaviour
                 currentBVH.importJoints.Add(currBone);
             }
 
-            else if (parts.Last() == "}")
+            else if (parts.LastOrDefault() == "}")
                 nestingLevel--;          // leaving sub-level
 
             // Reads a motion specification
@@ -456,19 +453,17 @@ public class BVHImporter : MonoBehaviour
                 {
                     JointType jointType = this.rigBonesToJointTypeMapping[bvhJoint.sourceName];
                     rot = bvhJoint.GetRotQuat(i);
-                    // The slot is replaced with a fresh JointFrame, so anything already built up
-                    // in it by the spine-mid case below is discarded if this joint is HipLeft or
-                    // HipRight.
-                    bodyOrientationFrame.jointFrames[(int)jointType] = new JointFrame();
-
                     //The spine mid rotation is also applied to both hips
                     if (jointType == JointType.SpineMid)
                     {
                         bodyOrientationFrame.jointFrames[(int)JointType.HipLeft].jointRotLocal *= rot;
                         bodyOrientationFrame.jointFrames[(int)JointType.HipRight].jointRotLocal *= rot;
                     }
-                    //Store the processed quat 
-                    bodyOrientationFrame.jointFrames[(int)jointType].jointRotLocal = rot;
+                    //Store the processed quat; the hips keep a spine mid rotation applied before them
+                    if (jointType == JointType.HipLeft || jointType == JointType.HipRight)
+                        bodyOrientationFrame.jointFrames[(int)jointType].jointRotLocal = rot * bodyOrientationFrame.jointFrames[(int)jointType].jointRotLocal;
+                    else
+                        bodyOrientationFrame.jointFrames[(int)jointType].jointRotLocal = rot;
 
                     jointsRead++;
                 }
@@ -585,8 +580,9 @@ public class BVHImporter : MonoBehaviour
         if (bvhi == null)
         {
             // When no importer is present a new GameObject is created, and its Awake sets the
-            // singleton instance.
+            // singleton instance; its mapping file comes from Resources.
             bvhi = new GameObject("Temp (BVH importer)").AddComponent<BVHImporter>();
+            bvhi.mappingFile = Resources.Load<TextAsset>("BVHJointMapping");
         }
 
         bvhi.LoadFile(path);

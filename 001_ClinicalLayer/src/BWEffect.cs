@@ -17,6 +17,11 @@ public class BWEffect : MonoBehaviour
 		material = new Material(Shader.Find("OnlyBlackAndWhiteShader"));
 	}
 
+	void OnDestroy ()
+	{
+		DestroyImmediate (material);
+	}
+
 
 
 	// Postprocess the image

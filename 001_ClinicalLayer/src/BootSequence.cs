@@ -36,6 +36,8 @@ public class BootSequence : MonoBehaviour
     [ContextMenu("RunSequence")]
     public void RunSequence()
     {
+        // A second run restarts the sequence instead of typing over the first.
+        StopAllCoroutines();
         StartCoroutine(SequenceRunning());
     }
 
@@ -43,15 +45,14 @@ public class BootSequence : MonoBehaviour
     {
         string text = "NOTEXT";
 
-        // Random.Range with ints excludes the upper bound, so the last entry of justTexts is never
-        // picked.
-        text = justTexts[Random.Range(0, justTexts.Count-1)];
+        // Random.Range with ints excludes the upper bound, so any entry of justTexts can be picked.
+        text = justTexts[Random.Range(0, justTexts.Count)];
         // After a failed boot, keeps drawing until a script of at least 35 lines comes up; this
         // loops forever if no such script exists.
         while (lastFailed && text.Split('\n').Length < 35)
         {
             Debug.Log("too short, get new bootscript");
-            text = justTexts[Random.Range(0, justTexts.Count-1)];
+            text = justTexts[Random.Range(0, justTexts.Count)];
         }
 
         System.Text.StringBuilder sb = new System.Text.StringBuilder("ES OS 7.93.2 Starting up ...\n\n");

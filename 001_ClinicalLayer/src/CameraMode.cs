@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class CameraMode : MonoBehaviour
 {
-    public float handDistanceTolerance;
+    public float handDistanceTolerance = 100;
     [Header("Head will be this transform if null")]
     public Transform head;
     public Transform leftHand;
@@ -22,7 +22,7 @@ public class CameraMode : MonoBehaviour
 
         var handAveragePos = HandAveragePosition(leftHand.position, rightHand.position);
 
-        var cameraVec = CalculateCameraDirectionVector(head.position, handAveragePos, 100);
+        var cameraVec = CalculateCameraDirectionVector(head.position, handAveragePos, handDistanceTolerance);
 
         if (cameraVec.HasValue)
         {

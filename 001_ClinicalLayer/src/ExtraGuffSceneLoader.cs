@@ -78,8 +78,9 @@ public class ExtraGuffSceneLoader : MonoBehaviour
         var name = SceneManager.GetActiveScene().name;
         for (int i = 0; i < 5; i++)
         {
-            // All five are unloaded, including index 1 even if it was skipped on load.
-            SceneManager.UnloadScene(name + "_extraguff" + i);
+            // Only the loaded ones are unloaded, as index 1 may have been skipped on load.
+            if (SceneManager.GetSceneByName(name + "_extraguff" + i).isLoaded)
+                SceneManager.UnloadScene(name + "_extraguff" + i);
         }
     }
 }

@@ -13,10 +13,9 @@ public class HIWTHIMainMenu : MonoBehaviour
             StartGame();
         }
 
-        if (Input.GetKey(KeyCode.Y))
+        if (Input.GetKeyDown(KeyCode.Y))
         {
-            // GetKey is true every frame the key is held, so the flag flips once per frame while Y
-            // is down.
+            // Flips once per press.
             ExtraGuffSceneLoader.skipextra1 = !ExtraGuffSceneLoader.skipextra1;
         }
     }

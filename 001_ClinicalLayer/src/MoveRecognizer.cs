@@ -26,7 +26,7 @@ public class MoveRecognizer : MonoBehaviour {
 	    if (Input.GetKeyDown(KeyCode.Space))
 	    {
 	        // Pressing Space reloads the whole folder each time. A move that is already tracked is
-	        // matched by reference, so a freshly read copy is still added again.
+	        // matched by name, so a freshly read copy is not added again.
 	        var fileArray = Directory.GetFiles(Utils.savedMovesFolder + "/" + gesturesFolder);
 
 	        for (int i = 0; i < fileArray.Length; i++)
@@ -71,7 +71,7 @@ public class MoveRecognizer : MonoBehaviour {
     {
         for (int i = 0; i < trackers.Length; i++)
         {
-            if (trackers[i].currentlyTrackingMove == move)
+            if (trackers[i].gameObject.activeSelf && trackers[i].currentlyTrackingMove.moveName == move.moveName)
             {
                 Debug.LogWarning("Already tracking " + move.moveName + "!");
                 return;

@@ -114,13 +114,13 @@ public class RunningKimmokkerConsole : MonoBehaviour
         // Coroutines cannot run on an inactive object, so a new GameObject hosts the teardown;
         // WinTrigger serves only as a MonoBehaviour to start it.
         GameObject coroDummy = new GameObject("coroutunner");
-        coroDummy.AddComponent<WinTrigger>().StartCoroutine(Unloading());
+        coroDummy.AddComponent<WinTrigger>().StartCoroutine(Unloading(coroDummy));
     }
 
-    IEnumerator Unloading()
+    IEnumerator Unloading(GameObject coroDummy)
     {
         Debug.Log("start unloading", this);
-        // Waits one frame before disabling levelcam and freeing renderTex.
+        // Waits one frame before disabling levelcam, freeing renderTex and unloading the level.
         yield return null;
         if (GameObject.Find("levelcam"))
         {
@@ -133,5 +133,10 @@ public class RunningKimmokkerConsole : MonoBehaviour
             Destroy(lastBooter.gameObject);
         }
 
+        if (SceneManager.GetSceneByName(levelName).isLoaded)
+        {
+            SceneManager.UnloadSceneAsync(levelName);
+        }
+        Destroy(coroDummy);
     }
 }

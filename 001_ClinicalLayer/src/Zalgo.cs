@@ -57,7 +57,7 @@ public class Zalgo : MonoBehaviour {
 			if (wrongs > 2 && timmr > .5f) {
 				timmr = 0;
 				//ping a random prop
-				GameObject gugg = GameObject.FindObjectsOfType<GameObject>()[Random.Range(0, GameObject.FindObjectsOfType<GameObject>().Length-1)];
+				GameObject gugg = GameObject.FindObjectsOfType<GameObject>()[Random.Range(0, GameObject.FindObjectsOfType<GameObject>().Length)];
 				iTween.ColorTo(gugg, new Color(Random.value,Random.value,Random.value), .35f);
 				gugg.SetActive(true);
 				gugg.AddComponent<Rigidbody2D>();

@@ -291,17 +291,21 @@ namespace UnityEngine
     public class GUIStyle { }
 
     /// <summary>Reads a file:// address at once.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public bool isDone { get; }
         public float progress => isDone ? 1f : 0f;
-        public byte[] bytes { get; }
+        public byte[] bytes { get; } = new byte[0];
+        public string error { get; }
 
         public WWW(string url)
         {
             var path = Uri.UnescapeDataString(url.StartsWith("file://") ? url.Substring(7) : url);
-            bytes = File.ReadAllBytes(path);
+            try { bytes = File.ReadAllBytes(path); }
+            catch (IOException e) { error = e.Message; }
             isDone = true;
         }
+
+        public void Dispose() { }
     }
 }

@@ -83,6 +83,10 @@ namespace ClinicalLayer
 
 			buffer = new BodyOrientationFrame ();
 			buffer.jointFrames = new JointFrame[25];
+			for (int i = 0; i < 25; i++)
+			{
+				buffer.jointFrames[i].jointRotLocal = Quaternion.identity;
+			}
 
 			ReadTPoseRotations ();
 		}
@@ -149,8 +153,8 @@ namespace ClinicalLayer
 			int jointTypeIndex = 0;
 			for (JointType j = JointType.SpineBase; (int)j < 25; j++)
 			{
-				// Spine base and ignored joints are never written, so their slots keep whatever
-				// they held before, null at the start.
+				// Spine base and ignored joints are never written, so their slots keep the
+				// identity set in Start.
 				if (j != JointType.SpineBase && !Utils.JointTypeIgnored(j))
 				{
 					jointTypeIndex = (int)j;
@@ -276,9 +280,9 @@ namespace ClinicalLayer
 					// Negating X and Y changes the sensor's right-handed rotation into Unity's
 					// left-handed space, matching the Z flip in CameraSpaceToUnityWorldSpace.
 					fixedRot = new Quaternion (-calcRot.X, -calcRot.Y, calcRot.Z, calcRot.W);
-					// Only an exact single left or right flag counts; combined clip flags do not
-					// clear tracking here.
-					if (thisBody.ClippedEdges == FrameEdges.Left || thisBody.ClippedEdges == FrameEdges.Right)
+					// A body clipped at the left or right edge, alone or with other edges, is not
+					// tracked.
+					if ((thisBody.ClippedEdges & (FrameEdges.Left | FrameEdges.Right)) != 0)
 					{
 						isTracking = false;
 					}

@@ -205,7 +205,7 @@ namespace ClinicalLayer
                 visibilityController = gameObject.AddComponent<VisibilityController>();
             }
 
-            Invoke(nameof(HandAnimTest2), 15f);
+            if (leftHandAnim) Invoke(nameof(HandAnimTest2), 15f);
         }
 
         [ContextMenu("Debug visibility fading")]

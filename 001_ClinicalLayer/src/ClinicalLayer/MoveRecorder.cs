@@ -98,7 +98,7 @@ namespace ClinicalLayer
 
         void Update()
         {
-            if (alterFPS && recording)
+            if (alterFPS && recording && bodySource != null)
             {
                 timer -= Time.deltaTime;
 
@@ -154,11 +154,10 @@ namespace ClinicalLayer
         }
         public void StartRecording(string moveName, ModelControllerFollow jointsFromBody)
         {
-            // The clip rate is always 30 here, even when frameRate or alterFPS sample at a
-            // different rate.
+            // With alterFPS the clip takes the sampling rate; otherwise the sensor's 30 fps.
             currentlyRecording = new ClinicalMove();
             currentlyRecording.moveName = moveName;
-            currentlyRecording.frameRate = 30f;
+            currentlyRecording.frameRate = alterFPS ? frameRate : 30f;
             ignoreJointsReferenceBody = jointsFromBody;
             currentlyRecording.clipQuality = BodyOrientationFrameQuality.High;
 

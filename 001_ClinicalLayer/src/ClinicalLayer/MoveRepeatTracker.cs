@@ -308,8 +308,7 @@ namespace ClinicalLayer
 
         /// <summary>
         /// For each reference frame, takes the closest user frame from the last repeat. The average
-        /// divides by the number of user frames, not the clip length, and the user frames are
-        /// cleared afterward.
+        /// is over the clip's frames, and the user frames are cleared afterward.
         /// </summary>
         public RepeatScore CalculateLastRepeatError()
         {
@@ -342,7 +341,7 @@ namespace ClinicalLayer
                 frameMaxError[i] = 1 - (minError / (16.65f));
             }
 
-            r.avgDeviationAngle = (lastRepeatError / lastRepeatUserFrames.Count);
+            r.avgDeviationAngle = (lastRepeatError / currentlyTrackingMove.lenghtInFrames);
 
             if (lastRepeatScoringHeatMap)
             {

@@ -140,7 +140,7 @@ namespace ClinicalLayer
             currentFrameNumber = frame;
             if (currentlyPlayingBack != null)
             {
-                currentTime = frame / currentlyPlayingBack.frameRate;
+                currentTime = frame / frameRate;
             }
             else
             {
@@ -179,7 +179,7 @@ namespace ClinicalLayer
 
 			print (name + ": Loading clip from path:" + filePath + " asynchronously");
 
-			WWW asyncLoader = new WWW (filePath);
+			using WWW asyncLoader = new WWW (filePath);
 
 			while(!asyncLoader.isDone)
 			{
@@ -189,6 +189,11 @@ namespace ClinicalLayer
 				yield return null;
 			}
 			clipLoadProgress = 1f;
+			if (!string.IsNullOrEmpty (asyncLoader.error))
+			{
+				Debug.LogError (name + ": Could not load clip: " + asyncLoader.error);
+				yield break;
+			}
 			print (name + ": Loading WWW done, now deserializing");
 
 			// Despite the name, ".move" files are read with the legacy binary constructor, not the
@@ -198,7 +203,7 @@ namespace ClinicalLayer
 			
 			if (isNewFormat) 
 			{
-				currentlyPlayingBack = new ClinicalMove (asyncLoader.bytes);
+				SetMoveToPlay (new ClinicalMove (asyncLoader.bytes));
 			} 
 			else 
 			{
