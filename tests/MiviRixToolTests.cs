@@ -12,6 +12,8 @@ public class MiviRixToolTests : StandInTest
     public void DebugDrawShapesVanishAndRecorderStepsThroughThem()
     {
         var recorder = new GameObject("recorder").AddComponent<DebugVisualisationRecorder>();
+        new GameObject("cam") { tag = "MainCamera" }.AddComponent<Camera>();
+        Vector3.zero.ShowNotification("hi", 2, Color.yellow);
         var cube = DebugDraw.Cube(Vector3.one, 0.5f, Color.green, "box", 0.5f);
         var ball = DebugDraw.Sphere(Vector3.zero, 1, Color.red, "ball");
         var odd = DebugDraw.Sphere(Vector3.zero, 1, Color.red, "odd", -1, sillinessMode: DebugDraw.SillinessMode.RandomColor);
@@ -31,6 +33,8 @@ public class MiviRixToolTests : StandInTest
 
         var frames = recorder.recordedVisualisations;
         Assert.Equal(new[] { 0, 2 }, frames.Keys);
+        // The recorded notification is a copy of the finished one.
+        Assert.Equal("hi", frames[0].GetComponentInChildren<Text>(true).text);
         recorder.OnInspectorGUI();
         Assert.True(frames[0].gameObject.activeSelf);
         recorder.NextStep();
@@ -38,6 +42,9 @@ public class MiviRixToolTests : StandInTest
         recorder.OnInspectorGUI();
         Assert.Equal((false, true), (frames[0].gameObject.activeSelf, frames[2].gameObject.activeSelf));
         Assert.StartsWith("late", frames[2].GetChild(0).name);
+        // A hidden frame keeps its copies, the notification too.
+        StandIn.Frame();
+        Assert.Equal(5, frames[0].childCount);
     }
 
     static IEnumerator<DebugVisualisationData> Steps()
@@ -90,8 +97,8 @@ public class MiviRixToolTests : StandInTest
         Assert.Equal((2, new Vector2(1 / 3f, 1 / 3f), new Vector2(2 / 3f, 2 / 3f)), (layout.rows, items[4].anchorMin, items[4].anchorMax));
         layout.goTopToDown = true;
         layout.Layout();
-        Assert.Equal(new[] { 0, 3, 1, 4, 2 }, layout.fitted.Select(f => items.IndexOf(f)));
-        Assert.Equal((1 / 3f, 1f, 0.667f), (items[3].anchorMin.x, items[3].anchorMax.y, (float)Math.Round(items[3].anchorMin.y, 3)));
+        Assert.Equal(new[] { 0, 2, 4, 1, 3 }, layout.fitted.Select(f => items.IndexOf(f)));
+        Assert.Equal((1 / 3f, 1f, 0.667f), (items[2].anchorMin.x, items[2].anchorMax.y, (float)Math.Round(items[2].anchorMin.y, 3)));
         layout.goTopToDown = false;
         layout.Layout(new[] { new[] { items[0], items[1] }, new[] { items[2] } });
         Assert.Equal((new Vector2(0, 0.5f), new Vector2(0.5f, 1)), (items[2].anchorMin, items[2].anchorMax));

@@ -92,9 +92,12 @@ public class MiviRixViewTests : StandInTest
         go.SetActive(true);
         StandIn.Frame();
         Assert.Equal(new[] { Vector3.left, new Vector3(0, 0, 2), Vector3.zero, Vector3.right }, arrow.meshFilter.mesh.vertices);
+        var arrowMesh = arrow.meshFilter.mesh;
         arrow.endPoint.localPosition = new Vector3(0, 0, 3);
         StandIn.Frame();
         Assert.Equal(new Vector3(0, 0, 3), arrow.meshFilter.mesh.vertices[1]);
+        // Each frame's new mesh replaces the last one, which is destroyed.
+        Assert.False((bool)arrowMesh);
         Assert.Equal(4, GameObject.Find("generated mesh").GetComponent<MeshFilter>().mesh.vertices.Length);
         var line = QuadLine.GetQuadLine(Vector3.zero, Vector3.forward, 1, Vector3.up);
         QuadLine.ContinueQuadLine(line, Vector3.forward, Vector3.forward * 2, 1, Vector3.up);
@@ -109,6 +112,7 @@ public class MiviRixViewTests : StandInTest
         bubble.insideColor = Color.red;
         StandIn.Frame();
         Assert.Equal(Color.red, bubble.meshFilter.mesh.colors[0]);
+        Assert.False((bool)mesh);
     }
 
     [Fact]
@@ -123,8 +127,11 @@ public class MiviRixViewTests : StandInTest
         StandIn.Frame();
         Assert.Equal((8, new Vector3(1, 1, 0.08f), new Color(1, 0, 0, 0)), (filter.mesh.vertices.Length, filter.mesh.vertices[0], filter.mesh.colors[4]));
         leafs.mode = Leafs.LeafGeneratingModeType.Spherical;
+        leafs.rows = 8;
         leafs.SendMessage("ReDraw");
-        Assert.Equal(16 * 16 * 4, filter.mesh.vertices.Length);
+        // One ring of 16 leaves a row, none left at the centre.
+        Assert.Equal(16 * 8 * 4, filter.mesh.vertices.Length);
+        Assert.DoesNotContain(Vector3.zero, filter.mesh.vertices);
 
         var canvas = Mivi.Go("canvas", null, true);
         var drawer = Mivi.Add<CanvasRendererArrowDrawer>(canvas, "arrow white");
@@ -137,6 +144,8 @@ public class MiviRixViewTests : StandInTest
         canvas.SetActive(true);
         StandIn.Frame();
         Assert.Equal((Vector3.zero, 0.5f), (drawer.canvasRenderer.mesh.vertices[1], drawer.canvasRenderer.material.color.a));
+        // The renderer takes a copy, so the mesh built for it is destroyed.
+        Assert.False((bool)drawer.canvasRenderer.mesh);
         drawer.SendMessage("CreateShadow");
         var shadow = canvas.transform.GetChild(1).GetComponent<CanvasRendererArrowDrawer>();
         StandIn.Frame();
@@ -173,8 +182,11 @@ public class MiviRixViewTests : StandInTest
                 uv = new[] { new Vector2(0.1f, 0.1f), new Vector2(0.9f, 0.1f), new Vector2(0.1f, 0.9f) },
                 triangles = new[] { 0, 1, 2 },
             };
-            go.AddComponent<ExportUvLayout>().debugVisualize = true;
+            var export = go.AddComponent<ExportUvLayout>();
             go.SetActive(true);
+            go.SendMessage("Export");
+            Assert.Equal(255, Png(Path.Combine(dir, "savedUvLayout.png"))(256, 51));
+            export.debugVisualize = true;
             go.SendMessage("Export");
             var (first, last) = (Png(Path.Combine(dir, "savedUvLayout0.png")), Png(Path.Combine(dir, "savedUvLayout2.png")));
             Assert.Equal((255, 0, 255, 0), (first(256, 51), first(51, 256), last(51, 256), last(300, 300)));

@@ -28,7 +28,9 @@ public class Arrow : MonoBehaviour
         if (endPoint != null)
             arrowData.endingPoint = endPoint.transform.localPosition;
 
-        // A new mesh is assigned every frame, so endPoint movement shows right away.
+        // A new mesh is assigned every frame, so endPoint movement shows right away; the previous
+        // one is destroyed.
+        Destroy(meshFilter.mesh);
         meshFilter.mesh = DrawArrowBase(arrowData).Mesh;
 	}
 

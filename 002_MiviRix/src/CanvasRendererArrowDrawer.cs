@@ -73,6 +73,7 @@ public class CanvasRendererArrowDrawer : MonoBehaviour {
 		canvasRenderer.materialCount = 1;
 		canvasRenderer.SetMaterial(material, 0);
 		canvasRenderer.SetMesh(mesh);
+		Destroy(mesh);
 	}
 
     [InspectorButton]

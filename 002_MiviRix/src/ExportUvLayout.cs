@@ -29,8 +29,6 @@ public class ExportUvLayout : MonoBehaviour
             // In debug mode a PNG is written after each edge, with the index as the file suffix.
             if (debugVisualize)
                 Export(mytex, "" + (index));
-            // Only this debug path writes files; without debugVisualize the texture is drawn but
-            // never saved.
             DrawLine(mytex, GetPixelCoordWithTriangleIndex(mesh, new IntVector2(textureWidth, textureHeight), index), GetPixelCoordWithTriangleIndex(mesh, new IntVector2(textureWidth, textureHeight), index + 2), Color.red);
             if (debugVisualize)
                 Export(mytex, "" + (index + 1));
@@ -38,6 +36,8 @@ public class ExportUvLayout : MonoBehaviour
             if (debugVisualize)
                 Export(mytex, "" + (index + 2));
         }
+        Export(mytex);
+        DestroyImmediate(mytex);
     }
     static string Export(Texture2D txr, string suffix = "")
     {

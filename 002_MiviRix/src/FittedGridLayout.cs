@@ -60,7 +60,7 @@ public class FittedGridLayout : MonoBehaviour
             }
         }
         // Reorders the list in place so that items fill columns instead of rows.
-        if (goTopToDown) { Top2DownSortie(fitted, rowSize); }
+        if (goTopToDown) { Top2DownSortie(fitted, rows); }
         for (int rowHeight = 0; rowHeight < rows; rowHeight++)
         {
 

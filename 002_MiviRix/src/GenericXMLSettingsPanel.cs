@@ -122,6 +122,8 @@ public class GenericSettingsPanel : MonoBehaviour
         {
             SaveSettings();
         }
+        // This panel's standard buttons go with it.
+        genericSettings.RemoveAll(x => x.onToggle?.Target == (object)this);
     }
     [ContextMenu("clear prefs")]
     public string ClearPrefs()

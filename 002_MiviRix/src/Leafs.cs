@@ -65,22 +65,21 @@ public class Leafs : MonoBehaviour
             for (int i = 0; i < vertsCount; i++)
             {
                 // maxYPos starts at 0, so when every y is at or below 0 it stays 0, and the curve
-                // input below divides by zero.
+                // input below is 0.
                 if (verts[i].y > maxYPos)
                     maxYPos = verts[i].y;
             }
         }
         else
         {
-            // The buffer holds lines*rows points, but the loop below writes 10 rings of about
-            // lines points each. With the defaults, 16*16 = 256 slots are filled only up to 160,
-            // and the rest stay at the origin.
+            // The buffer holds lines*rows points, one ring of lines points per row.
             verts = new Vector3[lines * rows];
             int index = 0;
-            // Ten float steps from 0 to 0.9. Each ring's radius follows sin(yPos*pi), and its
-            // height runs from -diameter toward diameter.
-            for (float yPos = 0; yPos < 1; yPos += 0.1f)
+            // yPos steps from 0 toward 1 over the rows. Each ring's radius follows sin(yPos*pi),
+            // and its height runs from -diameter toward diameter.
+            for (int row = 0; row < rows; row++)
             {
+                float yPos = (float)row / rows;
                 index = DrawCircle(verts, index,
                     diameter * Mathf.Sin(yPos * Mathf.PI), (yPos * diameter * 2) - diameter, lines, false);
             }
@@ -103,7 +102,7 @@ public class Leafs : MonoBehaviour
             }
             // The leaf faces outward horizontally. The curve is sampled at the point's normalized
             // height, which changes the leaf's tip.
-            Leaf(genMeshData, new Vector3(verts[i].x, 0, verts[i].z).normalized, newVertPos, bottomOffSetting, leafHalfSize, upDirection, leafDirectionChange.Evaluate(verts[i].y / maxYPos));
+            Leaf(genMeshData, new Vector3(verts[i].x, 0, verts[i].z).normalized, newVertPos, bottomOffSetting, leafHalfSize, upDirection, leafDirectionChange.Evaluate(maxYPos > 0 ? verts[i].y / maxYPos : 0));
         }
         // Leaf adds four vertices per point, so each color is repeated four times. Red holds the
         // distance relative to the farthest leaf, from 0 to 1.
@@ -115,6 +114,8 @@ public class Leafs : MonoBehaviour
             genMeshData.AddVertexColor(new Color(distances[i] / maxDist, 0, 0, 0));
         }
 
+        if (meshFilter.mesh != oldMesh)
+            Destroy(meshFilter.mesh);
         meshFilter.mesh = genMeshData.Mesh;
     }
 

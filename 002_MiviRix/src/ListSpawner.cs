@@ -26,6 +26,7 @@ public class ListSpawner : MonoBehaviour
     }
 
     public List<RectTransform> listItems = new List<RectTransform>();
+    GameObject layoutParent;
     public void MakeStaticList(List<string> data, ListSpawnerSettings listSettings = null)
     {
         // Earlier items are destroyed first, so each call replaces the list.
@@ -64,8 +65,9 @@ public class ListSpawner : MonoBehaviour
             this.listItems.DestroyGameObjectsAndClear();
             this.listItems = listItems;
         }
-        // A new parent with a vertical layout is made on every call; old parents are not removed.
-        GameObject parent = new GameObject();
+        // A new parent with a vertical layout is made on every call; the old one is destroyed.
+        if (layoutParent != null) Destroy(layoutParent);
+        GameObject parent = layoutParent = new GameObject();
         RectTransform parentRT = parent.AddComponent<RectTransform>();
         parent.transform.SetParent(transform);
         ZeroRectTransform(parentRT);

@@ -62,6 +62,10 @@ public class SpeechBubble : MonoBehaviour
         
         if (drawOutline)
             data.AppendData(GetBubble(outlineColor, size + (Vector3) outlineSize, lastLocalPos + lastLocalPos * tiiOutlineBonus));
+        if (Application.isPlaying)
+            Destroy(meshFilter.mesh);
+        else
+            DestroyImmediate(meshFilter.sharedMesh);
         meshFilter.mesh = data.Mesh;
 
 

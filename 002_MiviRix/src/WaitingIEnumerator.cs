@@ -66,7 +66,8 @@ public class VisualisingIenumerator : WaitingIEnumeratorBase {
     protected override bool SecretMoveNext() {
         bool hasNext = ienum.MoveNext();
         // Each step draws its data for waitTime seconds, so shapes last until the next step.
-        ienum.Current.Visualise(waitTime);
+        if (hasNext)
+            ienum.Current.Visualise(waitTime);
 
         return hasNext;
     }

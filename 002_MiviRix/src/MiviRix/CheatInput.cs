@@ -82,15 +82,15 @@ namespace MiviRix
         }
 
         /// <summary>
-        /// Commands that take a string argument are checked first; they receive the whole
-        /// lowercased input.
+        /// Commands that take a string argument are checked first, by the input's first word; they
+        /// receive the whole lowercased input.
         /// </summary>
         public void Run()
         {
-            if (returningCheatDictionary.ContainsKey(input.text.ToLower()))
+            if (returningCheatDictionary.ContainsKey(input.text.ToLower().Split(' ')[0]))
             {
                 result.text = "OK!";
-                returningCheatDictionary[input.text.ToLower()].Invoke(input.text.ToLower());
+                returningCheatDictionary[input.text.ToLower().Split(' ')[0]].Invoke(input.text.ToLower());
                 return;
             }
             if (nonReturningCheatDictionary.ContainsKey(input.text.ToLower()))

@@ -10,7 +10,7 @@ namespace MiviRix
 
         /// <summary>
         /// The value returned is the active state before the toggle, so true means the console has
-        /// just been opened.
+        /// just been closed; an opened console gets its input field selected.
         /// </summary>
         public static bool ToggleActive()
         {
@@ -18,7 +18,7 @@ namespace MiviRix
             {
                 var justClosed = current.transform.gameObject.activeSelf;
                 current.transform.gameObject.SetActive(!justClosed);
-                if (justClosed)
+                if (!justClosed)
                 {
                     EventSystem.current.SetSelectedGameObject(current.gameObject);
                     current.input.OnPointerClick(new PointerEventData(EventSystem.current));

@@ -29,7 +29,8 @@ namespace MiviRix
 
         void Awake()
         {
-            CurrentCustomLog.Set(this);
+            if (setAsCurrentCustomLog)
+                CurrentCustomLog.Set(this);
 
             if (dontDestroyOnLoad)
                 DontDestroyOnLoad(gameObject);

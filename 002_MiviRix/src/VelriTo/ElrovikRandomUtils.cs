@@ -149,8 +149,10 @@ namespace VelriTo
         }
         private void OnDisable()
         {
-            // A notification never survives being disabled; disabling its object destroys it.
-            Destroy(gameObject);
+            // A notification never survives being disabled, except a recorded copy hidden with its
+            // frame.
+            if (!GetComponentInParent<DebugVisualisationRecorder>())
+                Destroy(gameObject);
         }
     }
 
@@ -224,7 +226,6 @@ namespace VelriTo
             //scale and rotation
             if (moveold == null)
             {
-                go.AddComponent<Notification>();
                 go.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
                 go.transform.localScale = Vector3.one * scale;
                 rect.sizeDelta = new Vector2(800, 600);
@@ -242,6 +243,8 @@ namespace VelriTo
                 {
                     textRectTransform.localRotation = Quaternion.LookRotation((position - Camera.main.transform.position).MultiplyAxises(-1, 0, -1), Vector3.up);
                 }
+                // Added last, so a recorder enabled now copies the finished notification.
+                go.AddComponent<Notification>();
             }
             else
             {
