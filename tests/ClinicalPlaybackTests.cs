@@ -103,6 +103,16 @@ public class ClinicalPlaybackTests : StandInTest
         Assert.Equal(6, repeater.currentFrameNumber);
         StandIn.Frame(0.05f);
         Assert.Equal(0, repeater.currentFrameNumber);
+
+        // At a rate changed from the clip's, a set frame is timed at that rate, so playing on
+        // from it does not jump back, and the clip plays to its end before wrapping.
+        repeater.currentPlayBackMode = PlayBackMode.Automatic;
+        repeater.frameRate = 15;
+        repeater.SetFrame(4);
+        StandIn.Frame(0.01f);
+        Assert.Equal(4, repeater.currentFrameNumber);
+        StandIn.Run(0.35f, 0.05f);
+        Assert.Equal(9, repeater.currentFrameNumber);
     }
 
     [Fact]
@@ -122,6 +132,10 @@ public class ClinicalPlaybackTests : StandInTest
             Assert.InRange(repeater.currentFrameNumber, 0, 8);
         }
         Assert.Equal(4, seen.Skip(10).Min());
+        Assert.Equal(repeater.currentFrameNumber / 20f, control.cuttingTool.playingPosition, 0.05f);
+        // At another rate the position still follows the frame.
+        repeater.frameRate = 15;
+        StandIn.Frame(1f / 30f);
         Assert.Equal(repeater.currentFrameNumber / 20f, control.cuttingTool.playingPosition, 0.05f);
     }
 

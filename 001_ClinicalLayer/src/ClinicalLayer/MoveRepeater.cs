@@ -242,7 +242,7 @@ namespace ClinicalLayer
 			}
 			if (currentPlayBackMode == PlayBackMode.Automatic || currentPlayBackMode == PlayBackMode.Manual)
 			{
-				if (currentTime > currentlyPlayingBack.timeLenght)
+				if (currentTime > currentlyPlayingBack.lenghtInFrames / frameRate)
 				{
 					SetTime(0);
 					return;
@@ -256,7 +256,7 @@ namespace ClinicalLayer
 				{
 					SetFrame ((int)ClinicalMovePropertiesControl.instance.cuttingTool.activeStartFrame);
 				}
-				ClinicalMovePropertiesControl.instance.cuttingTool.PlayingTick (currentTime / currentlyPlayingBack.timeLenght);
+				ClinicalMovePropertiesControl.instance.cuttingTool.PlayingTick (currentTime * frameRate / currentlyPlayingBack.lenghtInFrames);
 			}
         }
     }
