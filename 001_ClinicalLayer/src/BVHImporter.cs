@@ -74,7 +74,7 @@ public class BVHImporter : MonoBehaviour
             line = line.Substring(0, line.Length - 1);
         }
 
-        return line.Split((char[])new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        return line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
     }
 
     private void LoadMapping()
@@ -102,7 +102,7 @@ public class BVHImporter : MonoBehaviour
             {
                 // Each line is "JointTypeName;rigBoneName". An unknown JointType name throws and
                 // stops the whole load.
-                var jointName = (JointType)Enum.Parse(typeof(JointType), parts[0]);
+                var jointType = (JointType)Enum.Parse(typeof(JointType), parts[0]);
                 var rigName = parts[1];
                 // Rig bone names are the dictionary keys, so one rig bone maps to at most one
                 // JointType, while several bones may map to the same JointType.
@@ -111,7 +111,7 @@ public class BVHImporter : MonoBehaviour
                     Debug.LogWarning(parts[1] + " is defined twice in: the mapping text file!");
                     continue;
                 }
-                rigBonesToJointTypeMapping.Add(rigName, jointName);
+                rigBonesToJointTypeMapping.Add(rigName, jointType);
             }
         }
 
@@ -130,9 +130,9 @@ public class BVHImporter : MonoBehaviour
 
         sb.AppendLine();
         sb.AppendLine("Kinect joint types not mapped to anything:");
-        foreach (var unusedBvhBone in unusedJointTypes)
+        foreach (var unusedJointType in unusedJointTypes)
         {
-            sb.AppendLine(unusedBvhBone.ToString());
+            sb.AppendLine(unusedJointType.ToString());
         }
 
         print(sb.ToString());
@@ -146,7 +146,7 @@ public class BVHImporter : MonoBehaviour
         // ReadHeaders, ReadChannelData and ConstructSavedMove share lines, frames and
         // currLineIndex, so they have to run in this order.
         importedData = File.ReadAllText(path);
-        lines = importedData.Split((char)'\n');
+        lines = importedData.Split('\n');
         currLineIndex = 0;
         currentBVH = new BVHAnimation();
 
@@ -235,7 +235,6 @@ public class BVHImporter : MonoBehaviour
                 {
                     this.currLineIndex++;          // channels
                     parts = this.GetParts(lines[currLineIndex]);
-                    string channelTransform = parts[parts.Length - 1];        // X, Y, Z, XROT, YROT or ZROT
                     currBone.channelTypes = new ChannelType[int.Parse(parts[1])];
                     for (int i = 0; i < currBone.channelTypes.Length; i++)
                     {
@@ -413,8 +412,7 @@ public class BVHImporter : MonoBehaviour
         //Init rotation quats for (non-leaf node) joint rotations of the skeleton rig
         for (int i = 0; i < frames.Length; i++)
         {
-            BodyOrientationFrame bodyOrientationFrame;
-            bodyOrientationFrame = new BodyOrientationFrame();
+            BodyOrientationFrame bodyOrientationFrame = new BodyOrientationFrame();
             // 25 matches the number of Kinect JointType values, and the frame arrays are indexed
             // directly by (int)JointType.
             bodyOrientationFrame.ignoredJoints = new bool[25];
@@ -566,8 +564,7 @@ public class BVHImporter : MonoBehaviour
         Quaternion quatY = Quaternion.AngleAxis(outVec.y, Vector3.up);
         Quaternion quatZ = Quaternion.AngleAxis(outVec.z, Vector3.forward);
 
-        Quaternion outQuat = quatZ * quatY * quatX;
-        return outQuat;
+        return quatZ * quatY * quatX;
     }
 
 

@@ -36,7 +36,7 @@ public class MoveRecognizer : MonoBehaviour {
 	            if (fileArray[i].Contains(".meta")) continue;
 
 	            print(fileArray[i]);
-	            this.AddMoveToTrack(new ClinicalMove(File.ReadAllBytes(fileArray[i])));
+	            AddMoveToTrack(new ClinicalMove(File.ReadAllBytes(fileArray[i])));
 	        }
 	    }
 	}

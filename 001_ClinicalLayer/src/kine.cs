@@ -97,11 +97,11 @@ public class ImportJoint
     /// <summary>
     /// very wasteful in speed, not memory
     /// </summary>
-    public void SetPos(int i, Vector3 posToSet)
+    public void SetPos(int frameNum, Vector3 posToSet)
     {
-        channelsData[ChannelType.Xposition][i] = posToSet.x;
-        channelsData[ChannelType.Yposition][i] = posToSet.y;
-        channelsData[ChannelType.Zposition][i] = posToSet.z;
+        channelsData[ChannelType.Xposition][frameNum] = posToSet.x;
+        channelsData[ChannelType.Yposition][frameNum] = posToSet.y;
+        channelsData[ChannelType.Zposition][frameNum] = posToSet.z;
     }
 }
 

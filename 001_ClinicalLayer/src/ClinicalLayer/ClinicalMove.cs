@@ -62,7 +62,7 @@ namespace ClinicalLayer
 
 		public void SetFrames(BodyOrientationFrame[] inFrames)
 		{
-			this.orientationFrames = inFrames;
+			orientationFrames = inFrames;
 		}
 
 		/// <summary>
@@ -158,7 +158,7 @@ namespace ClinicalLayer
 			return ToJSON(clipQuality);
 		}
 
-		public byte[] AnimDataToBytes(BodyOrientationFrameQuality clipQuality)
+		public byte[] AnimDataToBytes(BodyOrientationFrameQuality quality)
 		{
 			UnityEngine.Debug.Log("Serializing animation frames to bytes");
 			Stream stream = new MemoryStream();
@@ -166,7 +166,7 @@ namespace ClinicalLayer
 
 			for (int i = 0; i < orientationFrames.Length; i++)
 			{
-				writer.Write(orientationFrames[i].ToBytes(clipQuality));
+				writer.Write(orientationFrames[i].ToBytes(quality));
 			}
 
 			writer.Flush();
@@ -243,18 +243,18 @@ namespace ClinicalLayer
 			angleComparingStrictness = 30f;
 		}
 
-        public byte[] ToBytes(BodyOrientationFrameQuality clipQuality)
+        public byte[] ToBytes(BodyOrientationFrameQuality quality)
         {
 			UnityEngine.Debug.LogWarning("Old serialization (to-bytes) used!");
 			Stream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream);
             writer.Write(moveName);
             writer.Write(orientationFrames.Length);
-			writer.Write((byte)clipQuality);
+			writer.Write((byte)quality);
 
             for (int i = 0; i < orientationFrames.Length; i++)
             {
-                writer.Write(orientationFrames[i].ToBytes(clipQuality));
+                writer.Write(orientationFrames[i].ToBytes(quality));
             }
 
             writer.Flush();
@@ -268,22 +268,22 @@ namespace ClinicalLayer
         }
 
 		/// <summary>
-		/// Every frame is given the same array instance, so a later change to igns shows up in all
+		/// Every frame is given the same array instance, so a later change to ignoredJoints shows up in all
 		/// frames.
 		/// </summary>
-		public void SetIgnoredJointsForAllFrames(bool[] igns)
+		public void SetIgnoredJointsForAllFrames(bool[] ignoredJoints)
 		{
 			for(int i = 0; i < lenghtInFrames; i++)
 			{
-				orientationFrames[i].ignoredJoints = igns;
+				orientationFrames[i].ignoredJoints = ignoredJoints;
 			}
 		}
 
 		/// <summary>
-		/// Returns true for joints whose direction stays within treshold degrees of frame 0 across
+		/// Returns true for joints whose direction stays within threshold degrees of frame 0 across
 		/// the trimmed range, and false for joints that move beyond it.
 		/// </summary>
-		public bool[] CalculateMovedJoints(float treshold)
+		public bool[] CalculateMovedJoints(float threshold)
 		{
 			float[] maxAngles = new float[25];
 			for (int j = 0; j < 25; j++)
@@ -291,42 +291,42 @@ namespace ClinicalLayer
 				maxAngles[j] = 0f;
 			}
 
-			float maxAngle = 0;
-			int l = 0;
+			float angle = 0;
+			int startFrame = 0;
 			// When a cutting tool exists, its active start and end frames, rounded, bound the
 			// range inclusively; otherwise the whole clip is used.
-			int n = orientationFrames.Length - 1;
+			int endFrame = orientationFrames.Length - 1;
 			if (ClinicalMovePropertiesControl.instance.cuttingTool != null) 
 			{
-				l = Mathf.RoundToInt (ClinicalMovePropertiesControl.instance.cuttingTool.activeStartFrame);
-				n = Mathf.RoundToInt (ClinicalMovePropertiesControl.instance.cuttingTool.activeEndFrame);	
+				startFrame = Mathf.RoundToInt (ClinicalMovePropertiesControl.instance.cuttingTool.activeStartFrame);
+				endFrame = Mathf.RoundToInt (ClinicalMovePropertiesControl.instance.cuttingTool.activeEndFrame);	
 			}
 
 			for (int j = 0; j < 25; j++)
 			{
 				// The reference is always frame 0, even when the trimmed range starts later.
 				Vector3 testVec = Utils.GetJointDirectionVector(orientationFrames[0].jointFrames[j].jointRotLocal, (Windows.Kinect.JointType)j);
-				for (int k = l; k <= n; k++)
+				for (int k = startFrame; k <= endFrame; k++)
 				{
 					Vector3 calcVect = Utils.GetJointDirectionVector(orientationFrames[k].jointFrames[j].jointRotLocal, (Windows.Kinect.JointType)j);
-					maxAngle = Vector3.Angle(testVec, calcVect);
-					if (maxAngle > maxAngles[j])
+					angle = Vector3.Angle(testVec, calcVect);
+					if (angle > maxAngles[j])
 					{
-						maxAngles[j] = maxAngle;
+						maxAngles[j] = angle;
 					}
 				}
 			}
 
-			bool[] movedJoints = Enumerable.Repeat(true,25).ToArray();
+			bool[] unmovedJoints = Enumerable.Repeat(true,25).ToArray();
 			for (int j = 0; j < 25; j++)
 			{
-				if (maxAngles[j] > treshold)
+				if (maxAngles[j] > threshold)
 				{
-					movedJoints[j] = false;
+					unmovedJoints[j] = false;
 				}
 			}
 
-			return movedJoints;
+			return unmovedJoints;
 		}
 
 	}

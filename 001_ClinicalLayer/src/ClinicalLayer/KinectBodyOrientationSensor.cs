@@ -55,7 +55,7 @@ namespace ClinicalLayer
 
 		void Start ()
 		{
-			this.transform.rotation = Quaternion.identity;
+			transform.rotation = Quaternion.identity;
 
 			if (zeroedBoxesDebug) 
 			{
@@ -150,15 +150,13 @@ namespace ClinicalLayer
 				return;
 			}
 
-			int jointTypeIndex = 0;
 			for (JointType j = JointType.SpineBase; (int)j < 25; j++)
 			{
 				// Spine base and ignored joints are never written, so their slots keep the
 				// identity set in Start.
 				if (j != JointType.SpineBase && !Utils.JointTypeIgnored(j))
 				{
-					jointTypeIndex = (int)j;
-					buffer.jointFrames[jointTypeIndex] = jointsByChild[j].frame;
+					buffer.jointFrames[(int)j] = jointsByChild[j].frame;
 				}
 			}
 
@@ -215,8 +213,7 @@ namespace ClinicalLayer
             }
             else
             {
-                int index;
-                for (index = 0; index < bodies.Length; index++)
+                for (int index = 0; index < bodies.Length; index++)
                 {
 
 					// Locks onto the first tracked body and follows it by tracking id; it is
@@ -269,11 +266,11 @@ namespace ClinicalLayer
             {
 				if (j.childJoint) 
 				{
-					JointType parentType = j.childJoint.thisType;
+					JointType childType = j.childJoint.thisType;
 					Debug.DrawLine(j.transform.position, j.childJoint.transform.position);
 
-					calcRot = thisBody.JointOrientations [parentType].Orientation;
-					if (parentType == JointType.Head) 
+					calcRot = thisBody.JointOrientations [childType].Orientation;
+					if (childType == JointType.Head) 
 					{
 						calcRot = bodyManager.headRot;
 					}
@@ -289,11 +286,11 @@ namespace ClinicalLayer
 
 					// Shoulders get a fixed 12 degree roll in opposite directions for left and
 					// right.
-					if (parentType == JointType.ShoulderLeft) 
+					if (childType == JointType.ShoulderLeft) 
 					{
 						fixedRot *= Quaternion.Euler (0f, 0f, 12f);
 					}
-					if (parentType == JointType.ShoulderRight) 
+					if (childType == JointType.ShoulderRight) 
 					{
 						fixedRot *= Quaternion.Euler (0f, 0f, -12f);
 					}
@@ -335,7 +332,7 @@ namespace ClinicalLayer
         {
             Vector3 restPos = posRef.position;
 
-            Vector3 extraAdjust = (restPos - this.transform.position);
+            Vector3 extraAdjust = (restPos - transform.position);
 
             // Shifts the root from pelvis height down to the feet, then up by the floor plane's W,
             // its distance from the sensor.
@@ -410,8 +407,8 @@ namespace ClinicalLayer
 
 					float dist = Vector3.Distance (jPos, cPos);
 					// Boxes span 80% of the joint-to-child distance, leaving gaps at the joints.
-					float boxLengthy = dist * 0.8f;
-					newBone.transform.localScale = new Vector3 (newBone.transform.localScale.x, boxLengthy, newBone.transform.localScale.z);
+					float boxLength = dist * 0.8f;
+					newBone.transform.localScale = new Vector3 (newBone.transform.localScale.x, boxLength, newBone.transform.localScale.z);
 				}
 			}
 		}

@@ -23,7 +23,7 @@ namespace ClinicalLayer
         /// Receives live kinect frames from a remote source
         /// </summary>
         public BodyFrameReceiver receiverToFollow;
-        private FollowMode m_currentFollowmode;
+        private FollowMode m_currentFollowMode;
         public bool createBoxSkeletonInStart;
         private TrackedJoint[] joints;
         public BodyOrientationFrame currentBodyOrientationFrame;
@@ -71,12 +71,12 @@ namespace ClinicalLayer
         /// </summary>
         public FollowMode currentFollowMode
         {
-            get => m_currentFollowmode;
+            get => m_currentFollowMode;
 
             set
             {
                 UnSubscribeFrom(currentBodySource);
-                m_currentFollowmode = value;
+                m_currentFollowMode = value;
 
                 switch (value)
                 {
@@ -324,18 +324,18 @@ namespace ClinicalLayer
         /// </summary>
         public bool[] GetIgnoredJoints()
         {
-            bool[] ignoreJointsGetter = new bool[25];
+            bool[] ignoredJoints = new bool[25];
             for (JointType j = JointType.SpineBase; (int)j < 25; j++)
             {
                 if (!jointsByChild.ContainsKey(j))
                 {
-                    ignoreJointsGetter[(int)j] = true;
+                    ignoredJoints[(int)j] = true;
                     continue;
                 }
-                ignoreJointsGetter[(int)j] = jointsByChild[j].ignored;
+                ignoredJoints[(int)j] = jointsByChild[j].ignored;
             }
 
-            return ignoreJointsGetter;
+            return ignoredJoints;
         }
 
         /// <summary>

@@ -120,32 +120,32 @@ namespace ClinicalLayer
         {
             bodySource.GetLatestFrame(out bodyOrientationFrameBuffer);
 
-            BodyOrientationFrame t = new BodyOrientationFrame();
-            t.jointFrames = new JointFrame[25];
-            Array.Copy(bodyOrientationFrameBuffer.jointFrames, t.jointFrames, 25);
-            t.rootPosition = bodyOrientationFrameBuffer.rootPosition;
+            BodyOrientationFrame recordedFrame = new BodyOrientationFrame();
+            recordedFrame.jointFrames = new JointFrame[25];
+            Array.Copy(bodyOrientationFrameBuffer.jointFrames, recordedFrame.jointFrames, 25);
+            recordedFrame.rootPosition = bodyOrientationFrameBuffer.rootPosition;
 
             if (ignoreJointsReferenceBody)
             {
-                t.ignoredJoints = ignoreJointsReferenceBody.GetIgnoredJoints();
+                recordedFrame.ignoredJoints = ignoreJointsReferenceBody.GetIgnoredJoints();
             }
             else
             {
                 // With no reference body, every joint is ignored except the right wrist.
-                t.ignoredJoints = new bool[25];
+                recordedFrame.ignoredJoints = new bool[25];
 
                 for (int i = 0; i < 25; i++)
                 {
-                    t.ignoredJoints[i] = true;
+                    recordedFrame.ignoredJoints[i] = true;
                 }
-                t.ignoredJoints[(int)JointType.WristRight] = false;
+                recordedFrame.ignoredJoints[(int)JointType.WristRight] = false;
             }
 
-            t.isTracking = bodyOrientationFrameBuffer.isTracking;
+            recordedFrame.isTracking = bodyOrientationFrameBuffer.isTracking;
 
-            t.quality = BodyOrientationFrameQuality.High;
+            recordedFrame.quality = BodyOrientationFrameQuality.High;
 
-            buffer.Add(t);
+            buffer.Add(recordedFrame);
         }
 
         public void StartRecording(string moveName)

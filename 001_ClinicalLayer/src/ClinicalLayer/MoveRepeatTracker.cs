@@ -199,37 +199,36 @@ namespace ClinicalLayer
 
             float[] potentialFrameHeatMap = new float[currentClipLenght];
 
-            for (int b = 0; b < currentClipLenght; b++)
+            for (int frameNum = 0; frameNum < currentClipLenght; frameNum++)
             {
-                CandidateComparisonFrame c = new CandidateComparisonFrame();
-                c.comparedToFrameNum = b;
+                CandidateComparisonFrame candidate = new CandidateComparisonFrame();
+                candidate.comparedToFrameNum = frameNum;
                 // distance is measured from the current frame and becomes the speed sample when
                 // this candidate wins.
-                c.distance = b - currentFrame;
-                c.rawAngleError = GetTotalPoseError(bodyOrientationFrameBuffer, b, true);
-                c.distancePenaltyMultiplier = 1;
+                candidate.distance = frameNum - currentFrame;
+                candidate.rawAngleError = GetTotalPoseError(bodyOrientationFrameBuffer, frameNum, true);
+                candidate.distancePenaltyMultiplier = 1;
 
                 // Earlier frames get five times the distance penalty, which discourages moving
                 // backward. Since distance is negative there, the second test always holds.
-                if (b < currentFrame && c.distance < 0.7f * currentClipLenght)
+                if (frameNum < currentFrame && candidate.distance < 0.7f * currentClipLenght)
                 {
-                    c.distancePenaltyMultiplier = 5;
+                    candidate.distancePenaltyMultiplier = 5;
                 }
 
-                float distancePenaltyDistFix = b - shiftCenter;
-                c.distancePenalty = Math.Abs(distancePenaltyDistFix);
+                candidate.distancePenalty = Math.Abs(frameNum - shiftCenter);
 
-                c.distancePenalty *= c.distancePenaltyMultiplier;
+                candidate.distancePenalty *= candidate.distancePenaltyMultiplier;
 
-                c.finalCalculatedError = c.rawAngleError + c.distancePenalty;
+                candidate.finalCalculatedError = candidate.rawAngleError + candidate.distancePenalty;
 
                 // Maps error to a heat value: 0 error gives 1, and an error of about 3.33 ×
                 // maxError gives 0, e.g. 100 when maxError is 30.
-                potentialFrameHeatMap[b] = 1 - (c.finalCalculatedError / (maxError * 3.33f));
+                potentialFrameHeatMap[frameNum] = 1 - (candidate.finalCalculatedError / (maxError * 3.33f));
 
-                if (c.finalCalculatedError < winnerFrame.finalCalculatedError)
+                if (candidate.finalCalculatedError < winnerFrame.finalCalculatedError)
                 {
-                    winnerFrame = c;
+                    winnerFrame = candidate;
                 }
             }
 
@@ -312,16 +311,16 @@ namespace ClinicalLayer
         /// </summary>
         public RepeatScore CalculateLastRepeatError()
         {
-            RepeatScore r = new RepeatScore();
-            r.frameSpecificDeviationAngles = new float[currentlyTrackingMove.lenghtInFrames];
+            RepeatScore score = new RepeatScore();
+            score.frameSpecificDeviationAngles = new float[currentlyTrackingMove.lenghtInFrames];
             float lastRepeatError = 0;
-            float[] frameMaxError = new float[currentlyTrackingMove.lenghtInFrames];
+            float[] frameHeatValues = new float[currentlyTrackingMove.lenghtInFrames];
 
-            Stopwatch sw2 = Stopwatch.StartNew();
+            Stopwatch sw = Stopwatch.StartNew();
             for (int i = 0; i < currentlyTrackingMove.lenghtInFrames; i++)
             {
-                sw2.Reset();
-                sw2.Start();
+                sw.Reset();
+                sw.Start();
                 float minError = 100000;
                 for (int u = 0; u < lastRepeatUserFrames.Count; u++)
                 {
@@ -332,26 +331,26 @@ namespace ClinicalLayer
                         minError = err;
                     }
                 }
-                sw2.Stop();
-                r.frameSpecificDeviationAngles[i] = (minError);
+                sw.Stop();
+                score.frameSpecificDeviationAngles[i] = (minError);
                 lastRepeatError += minError;
 
 
                 // 16.65 is maxError 30 × 3.33 / 6; an error of 16.65 degrees maps to 0.
-                frameMaxError[i] = 1 - (minError / (16.65f));
+                frameHeatValues[i] = 1 - (minError / (16.65f));
             }
 
-            r.avgDeviationAngle = (lastRepeatError / currentlyTrackingMove.lenghtInFrames);
+            score.avgDeviationAngle = (lastRepeatError / currentlyTrackingMove.lenghtInFrames);
 
             if (lastRepeatScoringHeatMap)
             {
                 lastRepeatScoringHeatMap.CreateGraph(currentlyTrackingMove.lenghtInFrames);
-                lastRepeatScoringHeatMap.UpdateHeatMap(frameMaxError);
+                lastRepeatScoringHeatMap.UpdateHeatMap(frameHeatValues);
             }
 
             print("REMEMBER TO FLUSH USER FRAMES");
             lastRepeatUserFrames.Clear();
-            return r;
+            return score;
         }
 
         /// <summary>

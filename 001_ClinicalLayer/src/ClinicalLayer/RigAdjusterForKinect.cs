@@ -40,7 +40,7 @@ namespace ClinicalLayer
         /// </summary>
         public void MakeParentsWithRightOrientation()
         {
-            if (!this.enabled) { Debug.LogError("CANCELLING JOINT HIERARCHY ADJUST FOR " + name + " AS MONOBEHAVIOUR DISABLED"); return; }
+            if (!enabled) { Debug.LogError("CANCELLING JOINT HIERARCHY ADJUST FOR " + name + " AS MONOBEHAVIOUR DISABLED"); return; }
             print("Adjusting joint hierarchy for " + name);
             if (!refBody) { refBody = GetComponent<ModelControllerFollow>().refToFollow; }
 
@@ -54,7 +54,7 @@ namespace ClinicalLayer
 
             // Disabled originals are skipped by the parent search, so each joint only attaches to
             // a joint enabled by this method.
-            foreach (var i in joints) { i.enabled = false; }
+            foreach (var joint in joints) { joint.enabled = false; }
 
             foreach (var j in joints)
             {
@@ -94,12 +94,12 @@ namespace ClinicalLayer
                         {
                             cpt = cpt.parent;
                         }
-                        bool fix = false;
+                        bool needsNewParent = false;
                         // Reaching the root, or a parent claimed for another child, means a new
                         // parent object must be created.
-                        if (cpt == null || cpt == this.transform) { fix = true; }
-                        if (parent != null && ctj.setChildToType != j.thisType) { fix = true; }
-                        if (fix)
+                        if (cpt == null || cpt == transform) { needsNewParent = true; }
+                        if (parent != null && ctj.setChildToType != j.thisType) { needsNewParent = true; }
+                        if (needsNewParent)
                         {
                             if (debug) { print("creating a new parent for " + j.thisType + " as no proper parents are available"); }
                             GameObject pointerParent = new GameObject("AddedParentFor:" + j.thisType);
@@ -195,7 +195,7 @@ namespace ClinicalLayer
                                 }
                                 else
                                 {
-                                    Debug.LogWarning("baad:" + parent.GetComponent<TrackedJoint>()); ;
+                                    Debug.LogWarning("baad:" + parent.GetComponent<TrackedJoint>());
 
                                 }
                             }
@@ -221,9 +221,9 @@ namespace ClinicalLayer
                 //restructure joints
                 if (j.childJoint)
                 {
-                    Windows.Kinect.JointType childtype = j.childJoint.thisType;
+                    Windows.Kinect.JointType childType = j.childJoint.thisType;
 
-                    dupe.GetComponent<TrackedJoint>().setChildToType = childtype;
+                    dupe.GetComponent<TrackedJoint>().setChildToType = childType;
                     if (debug) { print(j.name + dupe.GetComponent<TrackedJoint>().setChildToType); }
                 }
                 // The copy must have no children, or the original's children would be duplicated.

@@ -14,15 +14,15 @@ namespace ClinicalLayer
         [HideInInspector]
         public TrackedJoint parentJoint;
         TrackedJointState m_state = TrackedJointState.WithinBounds;
-        JointFrame m_JointFrame;
+        JointFrame m_jointFrame;
         public JointFrame frame
         {
             get
             {
                 // Reads the current transform every time, so the returned copy is the live
                 // rotation.
-                m_JointFrame.jointRotLocal = transform.localRotation;
-                return m_JointFrame;
+                m_jointFrame.jointRotLocal = transform.localRotation;
+                return m_jointFrame;
             }
         }
 
@@ -111,11 +111,11 @@ namespace ClinicalLayer
         {
             if (colorableMeshes == null || colorableMeshes.Length == 0) return;
 
-            foreach (Renderer rr in colorableMeshes)
+            foreach (Renderer r in colorableMeshes)
             {
                 // Renderer.material creates a separate material instance, so other objects sharing
                 // the material keep their colour.
-                rr.material.color = c;
+                r.material.color = c;
             }
 
 
