@@ -71,8 +71,8 @@ public class BootSequence : MonoBehaviour
             // scrolling window.
             RemoveExtraLines(sb, lineIndex);
             // randomSpread maps a uniform random value to the delay between lines.
-            var charBootWait = randomSpread.Evaluate(Random.value);
-            yield return new WaitForSeconds(charBootWait);
+            var lineWait = randomSpread.Evaluate(Random.value);
+            yield return new WaitForSeconds(lineWait);
         }
 
         if (lines.Length < 35)

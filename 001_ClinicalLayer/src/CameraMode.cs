@@ -43,7 +43,6 @@ public class CameraMode : MonoBehaviour
             camera.LookAt(camera.position + normalRemapped);
 
 
-            var normalEuler = Vector3.Angle(camera.position + normalRemapped, Vector3.up);
 
 
 
@@ -59,15 +58,15 @@ public class CameraMode : MonoBehaviour
     /// Returns the unit vector from head to the given point, or null when the squared distance
     /// exceeds the tolerance, e.g. a tolerance of 100 allows up to 10 units.
     /// </summary>
-    public static Vector3? CalculateCameraDirectionVector(Vector3 headPos, Vector3 cameraPosition, float handDistanceTolerance)
+    public static Vector3? CalculateCameraDirectionVector(Vector3 headPos, Vector3 handAveragePos, float handDistanceTolerance)
     {
-        if ((headPos - cameraPosition).sqrMagnitude > handDistanceTolerance)
+        if ((headPos - handAveragePos).sqrMagnitude > handDistanceTolerance)
         {
             return null;
         }
         else
         {
-            return -(headPos - cameraPosition).normalized;
+            return -(headPos - handAveragePos).normalized;
         }
     }
 

@@ -56,31 +56,31 @@ public class ExtraGuffSceneLoader : MonoBehaviour
 
 
     /// <summary>
-    /// Additively loads name_extraguff0 to name_extraguff4; index 1 is skipped when skipextra1 is
-    /// set.
+    /// Additively loads sceneName_extraguff0 to sceneName_extraguff4, where sceneName is the
+    /// active scene's name; index 1 is skipped when skipextra1 is set.
     /// </summary>
     void OnEnable()
     {
-        string name = SceneManager.GetActiveScene().name;
+        string sceneName = SceneManager.GetActiveScene().name;
         for (int i = 0; i < 5; i++)
         {
             if (i == 1 && skipextra1)
             {
                 continue;
             }
-            SceneManager.LoadScene(name + "_extraguff" + i, LoadSceneMode.Additive);
+            SceneManager.LoadScene(sceneName + "_extraguff" + i, LoadSceneMode.Additive);
 
         }
     }
 
     void OnDisable()
     {
-        var name = SceneManager.GetActiveScene().name;
+        var sceneName = SceneManager.GetActiveScene().name;
         for (int i = 0; i < 5; i++)
         {
             // Only the loaded ones are unloaded, as index 1 may have been skipped on load.
-            if (SceneManager.GetSceneByName(name + "_extraguff" + i).isLoaded)
-                SceneManager.UnloadScene(name + "_extraguff" + i);
+            if (SceneManager.GetSceneByName(sceneName + "_extraguff" + i).isLoaded)
+                SceneManager.UnloadScene(sceneName + "_extraguff" + i);
         }
     }
 }

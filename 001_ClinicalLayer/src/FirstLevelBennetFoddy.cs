@@ -30,8 +30,8 @@ public class FirstLevelBennetFoddy : MonoBehaviour
 
         // Fractional seconds as whole milliseconds, e.g. timer 3.25 gives 250 so the span reads 3
         // s 250 ms.
-        var differ = (int)((timer - Math.Floor(timer)) * 1000);
-        var span = new TimeSpan(0, 0, 0, Mathf.FloorToInt(timer), differ);
+        var milliseconds = (int)((timer - Math.Floor(timer)) * 1000);
+        var span = new TimeSpan(0, 0, 0, Mathf.FloorToInt(timer), milliseconds);
         timerText.text = span.ToString();
 
         // The timer appears after two minutes regardless of the stair count.

@@ -77,17 +77,17 @@ public class RotOnHit : MonoBehaviour
         while (true)
         {
             prog += Time.deltaTime * rotSpeed;
-            bool cancelled = false;
+            bool finished = false;
             // prog is clamped to 1 and evaluated once more, so the turn ends exactly at
             // rotCurv(1).
             if (prog > 1)
             {
-                cancelled = true;
+                finished = true;
                 prog = 1;
             }
             float val = rotCurv.Evaluate(prog);
             transform.rotation = Quaternion.Slerp(startRot, toRot, val);
-            if (cancelled)
+            if (finished)
             {
                 break;
             }

@@ -23,8 +23,7 @@ public class SteadyRotator : MonoBehaviour
         if (phys)
         {
             // With phys the turn goes through Rigidbody.MoveRotation, so a Rigidbody is required.
-            var n = refObj.rotation;
-            GetComponent<Rigidbody>().MoveRotation(n);
+            GetComponent<Rigidbody>().MoveRotation(refObj.rotation);
         }
         else
         {

@@ -19,9 +19,9 @@ public class TrickRoomTrigger : MonoBehaviour
         {
             // The offset from this trigger is kept, so the actor lands at the same relative spot
             // beside TrickRoomB.
-            Vector3 norm = actor.transform.position - transform.position;
+            Vector3 offset = actor.transform.position - transform.position;
 
-            actor.transform.position = TrickRoomB.transform.position + norm;
+            actor.transform.position = TrickRoomB.transform.position + offset;
             actor = null;
         }
     }
