@@ -120,12 +120,12 @@ namespace CSVParsing
 
             public static explicit operator float(ParsedObject x)
             {
-                return (float)x.floatVal.Value;
+                return x.floatVal.Value;
             }
 
             public static explicit operator int(ParsedObject x)
             {
-                return (int)x.intVal.Value;
+                return x.intVal.Value;
             }
 
             public static explicit operator string(ParsedObject x)

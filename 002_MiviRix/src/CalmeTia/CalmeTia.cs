@@ -34,11 +34,11 @@ namespace CalmeTia
             {
                 try
                 {
-                    var i = query(item);
+                    var value = query(item);
                     // Drops any result equal to default(T2), so null references and zero values
                     // are both left out.
-                    if (!object.Equals(i, default(T2)))
-                        result.Add(i);
+                    if (!object.Equals(value, default(T2)))
+                        result.Add(value);
                 }
                 catch (System.Exception e)
                 {

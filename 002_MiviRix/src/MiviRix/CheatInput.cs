@@ -36,7 +36,7 @@ namespace MiviRix
             CurrentCheatInput.Set(this);
         }
 
-        void ToggleDebugConsoles(string crap)
+        void ToggleDebugConsoles(string command)
         {
             CurrentCheatInput.ToggleActive();
             CurrentCustomLog.ToggleActive();
@@ -101,24 +101,24 @@ namespace MiviRix
             }
 
             RandomUtils.MatchData.MatchResultType matchResult;
-            var str = RandomUtils.CheckMatch(AllKeys, input.text, out matchResult, true);
+            var completion = RandomUtils.CheckMatch(AllKeys, input.text, out matchResult, true);
 
             bool inputFilled = false;
             if (matchResult == RandomUtils.MatchData.MatchResultType.NotFound)
             {
                 // Falls back to a substring match when CheckMatch finds nothing, and fills the
                 // input with the first key containing the text.
-                var result = AllKeys.FirstOrDefault(x => x.ToLower().Contains(input.text.ToLower()));
-                if (!string.IsNullOrEmpty(result))
+                var containingKey = AllKeys.FirstOrDefault(x => x.ToLower().Contains(input.text.ToLower()));
+                if (!string.IsNullOrEmpty(containingKey))
                 {
-                    input.text = result;
+                    input.text = containingKey;
                     inputFilled = true;
                 }
             }
 
             if (!inputFilled)
             {
-                input.text = str;
+                input.text = completion;
                 result.text = matchResult.ToString();
             }
         }

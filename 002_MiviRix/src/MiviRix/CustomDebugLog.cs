@@ -84,10 +84,10 @@ namespace MiviRix
         /// Marks the key for yellow highlighting; one coroutine clears all marks, and coroutines
         /// cannot start on an inactive object.
         /// </summary>
-        public void Refresh(string newValue)
+        public void Refresh(string changedKey)
         {
-            if (!newKeys.Contains(newValue))
-                newKeys.Add(newValue);
+            if (!newKeys.Contains(changedKey))
+                newKeys.Add(changedKey);
             Refresh();
             if (!clearing && gameObject.activeSelf)
                 StartCoroutine(ClearNew());

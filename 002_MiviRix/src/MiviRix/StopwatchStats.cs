@@ -47,12 +47,12 @@ namespace MiviRix
             var currentStamp = stopWatch.ElapsedMilliseconds;
             if (intervals.Any())
                 intervals.Last().endStampMs = currentStamp;
-            var v = new DiagnosticsInterval();
-            intervals.Add(v);
-            v.name = name;
+            var interval = new DiagnosticsInterval();
+            intervals.Add(interval);
+            interval.name = name;
             if (callStack)
-                v.stackTrace = new System.Diagnostics.StackTrace();
-            v.startedStampMs = stopWatch.ElapsedMilliseconds;
+                interval.stackTrace = new System.Diagnostics.StackTrace();
+            interval.startedStampMs = stopWatch.ElapsedMilliseconds;
         }
 
         public void LogResults()
@@ -61,10 +61,10 @@ namespace MiviRix
             intervals.Last().endStampMs = stopWatch.ElapsedMilliseconds;
             // Intervals with the same name and stack trace are summed and printed in ascending
             // order of time, so the most costly appear last.
-            foreach (var x in intervals.GroupBy(x => x.GetLongName())
-                .Select(x => new { interval = x, timeTaken = x.Sum(y => y.EllapsedMillis) }).OrderBy(x => x.timeTaken))
+            foreach (var entry in intervals.GroupBy(x => x.GetLongName())
+                .Select(x => new { group = x, timeTaken = x.Sum(y => y.EllapsedMillis) }).OrderBy(x => x.timeTaken))
             {
-                Debug.Log($"{x.timeTaken}ms, calls during frame:{x.interval.Count()} {x.interval.Key} {DateTime.Now.ToString("HH:mm:ss")}");
+                Debug.Log($"{entry.timeTaken}ms, calls during frame:{entry.group.Count()} {entry.group.Key} {DateTime.Now.ToString("HH:mm:ss")}");
             }
         }
     }

@@ -142,9 +142,7 @@ namespace VelriTo
         {
             RandomUtils.LogFullStackTraceInBuild($"debugdraw in build");
             var collider = go.GetComponent<Collider>();
-            // Non-short-circuit & is used, but both operands are plain values, so the result
-            // matches &&.
-            if (collider != null & removeCollider)
+            if (collider != null && removeCollider)
             {
                 collider.enabled = false;
                 // Destroy is not allowed outside play mode, so edit-mode calls need

@@ -101,8 +101,8 @@ namespace VelriTo
             }
             // A negative scrollPos hides every recorded frame at once.
             allFrames.gameObject.SetActive(scrollPos >= 0);
-            foreach(var run in recordedVisualisations){
-                run.Value.gameObject.SetActive(run.Key == scrollPos);
+            foreach(var frame in recordedVisualisations){
+                frame.Value.gameObject.SetActive(frame.Key == scrollPos);
             }
         }
         [InspectorButton]
@@ -200,10 +200,10 @@ namespace VelriTo
                 notificationParent = new GameObject("Notification parent");
             }
             GameObject go = moveold != null ? moveold : new GameObject();
-            var moveMent = go.GetOrAddComponent<ActionTaskHandler>();
+            var handler = go.GetOrAddComponent<ActionTaskHandler>();
             // A reused object may still be running its earlier rise and timed destroy, which must
             // stop before new ones start.
-            moveMent.StopAllCoroutines();
+            handler.StopAllCoroutines();
             go.transform.SetParent(notificationParent.transform);
             go.name = "note: " + text;
             var rect = go.GetOrAddComponent<RectTransform>();
@@ -221,7 +221,7 @@ namespace VelriTo
             // short notifications need no moving
             if (time >= 2)
             {
-                moveMent.StartSomeCoroutine(TweenValue.TweenVector3(go.transform.position, go.transform.position + Vector3.up, time, x => go.transform.position = x));
+                handler.StartSomeCoroutine(TweenValue.TweenVector3(go.transform.position, go.transform.position + Vector3.up, time, x => go.transform.position = x));
             }
             //scale and rotation
             if (moveold == null)
@@ -261,7 +261,7 @@ namespace VelriTo
             }
             // Removes the object after time seconds, unless a later reuse of it stops this
             // coroutine first.
-            moveMent.StartSomeCoroutine(DestroyAfterTime(time, go));
+            handler.StartSomeCoroutine(DestroyAfterTime(time, go));
             return go;
         }
 
