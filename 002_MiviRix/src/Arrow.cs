@@ -26,7 +26,7 @@ public class Arrow : MonoBehaviour
 	void Update ()
     {
         if (endPoint != null)
-            arrowData.endingPoint = endPoint.transform.localPosition;
+            arrowData.endingPoint = endPoint.localPosition;
 
         // A new mesh is assigned every frame, so endPoint movement shows right away; the previous
         // one is destroyed.
@@ -44,20 +44,20 @@ public class Arrow : MonoBehaviour
         // zero-length when the arrow is parallel to normalDirection or the start and end points
         // coincide.
         Vector3
-            mixedDir = Vector3.Normalize(Vector3.Cross(data.endingPoint - data.startingPoint, data.normalDirection)),
-                    mid1 = data.startingPoint + mixedDir * data.arrowWidth,
-                    mid2 = data.endingPoint,
-                    mid3 = data.startingPoint,
-                    mid4 = data.startingPoint - mixedDir * data.arrowWidth
+            sideDir = Vector3.Normalize(Vector3.Cross(data.endingPoint - data.startingPoint, data.normalDirection)),
+                    baseCornerA = data.startingPoint + sideDir * data.arrowWidth,
+                    tip = data.endingPoint,
+                    start = data.startingPoint,
+                    baseCornerB = data.startingPoint - sideDir * data.arrowWidth
          ;
         MeshGenerationData mesh = new MeshGenerationData();
 
         mesh.verts.AddMultiple(new Vector3[]
         {
-            mid1,
-            mid2,
-            mid3,
-            mid4
+            baseCornerA,
+            tip,
+            start,
+            baseCornerB
         });
 
         mesh.tris.AddMultiple(new int[]

@@ -25,7 +25,7 @@ public class CanvasLineDrawer : MonoBehaviour
         // Half the rect's world size, so the line runs from corner to corner through the centre,
         // e.g. 200x100 gives (-100,-50) to (100,50).
         Vector3 halfDimension = new Vector3(rect.GetWorldWidth(), rect.GetWorldHeight()) * 0.5f;
-        ElrovikMeshGeneration.MeshGenerationData mgd = QuadLine.GetQuadLine(-halfDimension, halfDimension,width,this.normalDir);
+        ElrovikMeshGeneration.MeshGenerationData mgd = QuadLine.GetQuadLine(-halfDimension, halfDimension,width,normalDir);
         // Clears the old mesh before setting the new one, so calls do not stack meshes.
         ClearRenderer();
         canvasRenderer.SetMesh(mgd.Mesh);

@@ -65,7 +65,7 @@ public class DebugLogPhysicsEvents : MonoBehaviour
     {
         if (doLog)
         {
-            Debug.Log(string.Format("DebugLogPhysicsEvents {0} {1}{2} {3}", this.prefix, col.NullSafeToString(), str, this.gameObject.name), this.gameObject);
+            Debug.Log(string.Format("DebugLogPhysicsEvents {0} {1}{2} {3}", prefix, col.NullSafeToString(), str, gameObject.name), gameObject);
         }
         if (col != null)
         {

@@ -14,7 +14,7 @@ public class DestroyerOfTheImmortals : MonoBehaviour
     {
         // Set just before the object is destroyed; nothing shown reads it.
         naturalDestroy = true;
-        UnityEngine.GameObject.DestroyImmediate(this.gameObject);
+        DestroyImmediate(gameObject);
     }
 
     void OnDisable()

@@ -9,10 +9,10 @@ public class FittedGridLayout : MonoBehaviour
     public List<RectTransform> fitted = new List<RectTransform>();
 
     public bool doOnUpdate;
-    [NonEditableField(typeof(float), -1, "NaN")] public float oneCellWidth;
-    [NonEditableField(typeof(float), -1, "NaN")] public float oneCellHeigth;
-    [NonEditableField(typeof(int), -1, "NaN")] public int rows;
-    [NonEditableField(typeof(int), -1, "NaN")] public int rowSize;
+    [NonEditableField(typeof(float))] public float oneCellWidth;
+    [NonEditableField(typeof(float))] public float oneCellHeigth;
+    [NonEditableField(typeof(int))] public int rows;
+    [NonEditableField(typeof(int))] public int rowSize;
     [Header("warning: causes funny things")] public bool goTopToDown;
     // Use this for initialization
     void Reset()
@@ -47,7 +47,7 @@ public class FittedGridLayout : MonoBehaviour
         // rows are used.
         oneCellWidth = 1f / (rows);
         oneCellHeigth = 1f / rowSize;
-        int iLEL = 0;
+        int itemIndex = 0;
         int rowsTimesRowSize = rows * rowSize;
         if (rowsTimesRowSize > fitted.Count)//no need check same second time...
         {
@@ -61,25 +61,25 @@ public class FittedGridLayout : MonoBehaviour
         }
         // Reorders the list in place so that items fill columns instead of rows.
         if (goTopToDown) { Top2DownSortie(fitted, rows); }
-        for (int rowHeight = 0; rowHeight < rows; rowHeight++)
+        for (int row = 0; row < rows; row++)
         {
 
-            for (int rowWidth = 0; rowWidth < rowSize; rowWidth++)
+            for (int column = 0; column < rowSize; column++)
             {
                 // The last row may be partly filled, so the loop stops once every item is placed.
-                if (iLEL == fitted.Count) break;
-                fitted[iLEL].anchorMin = new Vector2((oneCellWidth) * rowWidth, Height(rowHeight));
-                fitted[iLEL].anchorMax = new Vector2((oneCellWidth) * (rowWidth + 1), Height(rowHeight + 1));
+                if (itemIndex == fitted.Count) break;
+                fitted[itemIndex].anchorMin = new Vector2((oneCellWidth) * column, Height(row));
+                fitted[itemIndex].anchorMax = new Vector2((oneCellWidth) * (column + 1), Height(row + 1));
                 if (goTopToDown)
                 {
-                    float min = fitted[iLEL].anchorMin.y;
-                    fitted[iLEL].anchorMin = new Vector2(fitted[iLEL].anchorMin.x, fitted[iLEL].anchorMax.y);
-                    fitted[iLEL].anchorMax = new Vector2(fitted[iLEL].anchorMax.x, min);
+                    float min = fitted[itemIndex].anchorMin.y;
+                    fitted[itemIndex].anchorMin = new Vector2(fitted[itemIndex].anchorMin.x, fitted[itemIndex].anchorMax.y);
+                    fitted[itemIndex].anchorMax = new Vector2(fitted[itemIndex].anchorMax.x, min);
                 }
                 // Zero size and offset make each child fill its anchored cell exactly.
-                fitted[iLEL].sizeDelta = Vector2.zero;
-                fitted[iLEL].anchoredPosition = Vector2.zero;
-                iLEL++;
+                fitted[itemIndex].sizeDelta = Vector2.zero;
+                fitted[itemIndex].anchoredPosition = Vector2.zero;
+                itemIndex++;
             }
         }
     }
@@ -126,9 +126,9 @@ public class FittedGridLayout : MonoBehaviour
         sortedList.Clear();
         for (int i = 0; i < rowSize; i++)
         {
-            for (int iteratorItt = i; iteratorItt < list.Count; iteratorItt += rowSize)
+            for (int index = i; index < list.Count; index += rowSize)
             {
-                sortedList.Add(list[iteratorItt]);
+                sortedList.Add(list[index]);
             }
         }
     }

@@ -189,8 +189,7 @@ public class GenericSettingsPanel : MonoBehaviour
     /// </summary>
     public static void MakeClassAdjustableFromSettings<T>(T adjustable) where T : ISettingsClass
     {
-        object obj = (object)adjustable;
-        Type type = obj.GetType();
+        Type type = adjustable.GetType();
         FieldInfo[] fields = type.GetFields();
         MethodInfo[] methods = type.GetMethods();
         List<GenericSetting> genericSettingsToAdd = new List<GenericSetting>();
@@ -225,16 +224,15 @@ public class GenericSettingsPanel : MonoBehaviour
             if (settings.Length > 0)
             {
                 // The attribute's settingName is not used; the field name labels the slider.
-                var fieldCopy = field;
                 var attribute = settings[0] as SettingRange;
-                genericSettingsToAdd.Add(new GenericSetting(fieldCopy.Name,
+                genericSettingsToAdd.Add(new GenericSetting(field.Name,
                     (float x) =>
                     {
                         // The slider's 0..1 value maps to the range, e.g. range 10..20 at 0.5 sets
                         // 15.
-                        fieldCopy.SetValue(adjustable, Mathf.Lerp(attribute.minAmount, attribute.maxAmount, x));
-                        return fieldCopy.GetValue(adjustable).ToString();
-                    }, Mathf.InverseLerp(attribute.minAmount, attribute.maxAmount, (float)fieldCopy.GetValue(adjustable))));
+                        field.SetValue(adjustable, Mathf.Lerp(attribute.minAmount, attribute.maxAmount, x));
+                        return field.GetValue(adjustable).ToString();
+                    }, Mathf.InverseLerp(attribute.minAmount, attribute.maxAmount, (float)field.GetValue(adjustable))));
             }
         }
         GenericSettingsPanel.AddSettings(true, genericSettingsToAdd.ToArray());

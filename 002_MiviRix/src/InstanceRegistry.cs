@@ -16,7 +16,7 @@ public class InstanceRegistry : MonoBehaviour
     public static bool ApplicationQuitting => appQuit;
     void OnApplicationQuit()
     {
-        InstanceRegistry.appQuit = true;
+        appQuit = true;
     }
     private void OnEnable()
     {
@@ -81,12 +81,12 @@ public class InstanceRegistry : MonoBehaviour
     /// The argument is used only for its runtime type. Returns null when no registry exists, and
     /// the dictionary lookup throws if that type was never registered.
     /// </summary>
-    public static InstanceCollection<T> GetInstanceCollection<T>(T type) where T : class
+    public static InstanceCollection<T> GetInstanceCollection<T>(T sample) where T : class
     {
         if (instance == null)
             return null;
         // The collection wraps the live list, so later Register and DeRegister calls show up while
         // it is enumerated.
-        return new InstanceCollection<T> { objectsList = instance.registry[type.GetType()] };
+        return new InstanceCollection<T> { objectsList = instance.registry[sample.GetType()] };
     }
 }

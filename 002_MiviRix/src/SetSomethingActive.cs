@@ -11,18 +11,18 @@ public class SetSomethingActive : MonoBehaviour {
     /// </summary>
     public void SetIt() {
         if (!something.activeSelf) {
-            something.gameObject.SetActive(true);
+            something.SetActive(true);
             if (onSetActiveEvent != null) {
                 onSetActiveEvent.Invoke();
             }
         } else {
-            something.gameObject.SetActive(false);
+            something.SetActive(false);
         }
     }
 
     void Start() {
         if (setItNotActiveOnStart) {
-            something.gameObject.SetActive(false);
+            something.SetActive(false);
         }
     }
 }

@@ -43,16 +43,16 @@ public class SpeechBubble : MonoBehaviour
 
     void Update()
     {
-        Vector3 lastLocalPos = RandomUtils.MultiplyAxises(tiiTarget.transform.localPosition, 1, 1, 0);
+        Vector3 targetLocalPos = RandomUtils.MultiplyAxises(tiiTarget.localPosition, 1, 1, 0);
         // In play mode only a change of target position or of either colour rebuilds; size and
         // corner settings are not compared.
-        if (Application.isPlaying && lastTiiPos == lastLocalPos && IsColorSame(insideColor, lastInsideColor) && IsColorSame(outlineColor, lastOutlineColor))
+        if (Application.isPlaying && lastTiiPos == targetLocalPos && IsColorSame(insideColor, lastInsideColor) && IsColorSame(outlineColor, lastOutlineColor))
             return;
-        lastTiiPos = lastLocalPos;
+        lastTiiPos = targetLocalPos;
         lastInsideColor = insideColor;
         lastOutlineColor = outlineColor;
         MeshGenerationData data = new MeshGenerationData();
-        data.AppendData(GetBubble(insideColor, size, lastLocalPos));
+        data.AppendData(GetBubble(insideColor, size, targetLocalPos));
 
         // Pushes only the fill back by size.z, so this must run before the outline is appended.
         for (int i = 0; i < data.verts.Count; i++)
@@ -61,7 +61,7 @@ public class SpeechBubble : MonoBehaviour
         }
         
         if (drawOutline)
-            data.AppendData(GetBubble(outlineColor, size + (Vector3) outlineSize, lastLocalPos + lastLocalPos * tiiOutlineBonus));
+            data.AppendData(GetBubble(outlineColor, size + (Vector3) outlineSize, targetLocalPos + targetLocalPos * tiiOutlineBonus));
         if (Application.isPlaying)
             Destroy(meshFilter.mesh);
         else
@@ -75,9 +75,7 @@ public class SpeechBubble : MonoBehaviour
     bool IsColorSame(Color colA, Color colB)
     {
         // Exact float comparison of all four channels.
-        if(colA.a == colB.a && colA.r == colB.r && colA.b == colB.b && colA.g == colB.g)
-            return true;
-        return false;
+        return colA.a == colB.a && colA.r == colB.r && colA.b == colB.b && colA.g == colB.g;
     }
 
     MeshGenerationData GetBubble(Color col, Vector3 size, Vector3 tiiPos)
@@ -109,33 +107,33 @@ public class SpeechBubble : MonoBehaviour
         if (!lockTiiStart)
         {
         // TII position 
-        float importantDistance = Vector3.Distance(vertices[tiiStartIndex], tiiPos);
+        float closestDistance = Vector3.Distance(vertices[tiiStartIndex], tiiPos);
         for (int i = 1; i < vertices.Count; i++) // first is tii position
         {
             float dist = (vertices[i] - tiiPos).magnitude;
             // Strict less-than keeps the previous tip vertex on ties.
-            if (dist < importantDistance)
+            if (dist < closestDistance)
             {
                 tiiStartIndex = i;
-                importantDistance = dist;
+                closestDistance = dist;
             }
         }
         }
 
         // The nearest perimeter vertex is moved onto the target, forming the tail.
         vertices[tiiStartIndex] = tiiPos;
-        int verticesC = vertices.Count;
+        int vertexCount = vertices.Count;
         data.tris = new List<int>(vertices.Count * 3);
         
         // Fan around centre vertex 0; the closing triangle joins the last perimeter vertex back to
         // vertex 1.
-        for (int i = 1; i < verticesC - 1; i++)
+        for (int i = 1; i < vertexCount - 1; i++)
         {
             data.tris.AddMultiple(i, i + 1, 0);
 
 
         }
-        data.tris.AddMultiple(1, 0, verticesC - 1);
+        data.tris.AddMultiple(1, 0, vertexCount - 1);
 
         //VERY IMPORTANT TRIANGLE ORDER
         data.colors = new List<Color>();

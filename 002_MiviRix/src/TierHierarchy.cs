@@ -18,7 +18,7 @@ public class TierHierarchy : MonoBehaviour {
     public List<TierHierarchyItem> instantiatedNodes;
     public List<CanvasLineDrawer> lineCloneList;
     public bool editorDebugStepping;
-    [NonEditableField(typeof(int), -1f, "NaN")] public int currentStep;
+    [NonEditableField(typeof(int))] public int currentStep;
     public IEnumerator currentVisualising;
 
     public struct CellIndex {
@@ -221,21 +221,21 @@ public class TierHierarchy : MonoBehaviour {
 
         // make line graphics
         lineTemplate.gameObject.SetActive(true);
-        for (int items = 0; items < instantiatedNodes.Count; items++) {
-            List<TierHierarchyItemData> childrenList = instantiatedNodes[items].data.GetDependecies;
-            for (int child = 0; child < childrenList.Count; child++) {
-                RectTransform rt = MakeLineBetweenToCells(instantiatedNodes[items].data.cell, childrenList[child].cell,
+        for (int nodeIndex = 0; nodeIndex < instantiatedNodes.Count; nodeIndex++) {
+            List<TierHierarchyItemData> childrenList = instantiatedNodes[nodeIndex].data.GetDependecies;
+            for (int childIndex = 0; childIndex < childrenList.Count; childIndex++) {
+                RectTransform rt = MakeLineBetweenToCells(instantiatedNodes[nodeIndex].data.cell, childrenList[childIndex].cell,
                     lineTemplate, lineCloneList);
 
-                rt.gameObject.name = "line: " + instantiatedNodes[items].data.Name + " -> " + childrenList[child].Name;
+                rt.gameObject.name = "line: " + instantiatedNodes[nodeIndex].data.Name + " -> " + childrenList[childIndex].Name;
                 // First sibling draws the line behind the cells.
                 rt.SetAsFirstSibling();
             }
         }
 
         lineTemplate.gameObject.SetActive(false);
-        itemTemplate.gameObject.transform.SetAsFirstSibling();
-        lineTemplate.gameObject.transform.SetAsFirstSibling();
+        itemTemplate.transform.SetAsFirstSibling();
+        lineTemplate.transform.SetAsFirstSibling();
     }
 
     /// <summary>

@@ -30,15 +30,15 @@ public class TierHierarchyQueryData<T> : ITierHierarchyQueryData where T : class
         
         for (int i = 0; i < allItems.Count; i++) {
             // Dependencies are read once here; later changes in the source are not seen.
-            var newItemGraphic = new TierHierarchyItemData<T>(i, allItems[i],getDependenciesFunc(allItems[i]).ToList(),this);
-            allVisualisedItems.Add(newItemGraphic);
+            var newItemData = new TierHierarchyItemData<T>(i, allItems[i],getDependenciesFunc(allItems[i]).ToList(),this);
+            allVisualisedItems.Add(newItemData);
         }
 
         //calculate tiers and unique tiers
         for (int index = 0; index < allVisualisedItems.Count; index++) {
             // tier counts every dependency edge reached, once per path: A on B and C, B on C gives
             // A 2 + 1 = 3, B 1, C 0.
-            GetDependensies(allVisualisedItems, allVisualisedItems[index], ref allVisualisedItems[index].tier);
+            CountDependencies(allVisualisedItems, allVisualisedItems[index], ref allVisualisedItems[index].tier);
             allVisualisedItems[index].visualTier = allVisualisedItems[index].tier;
             // uniqueTiers is in discovery order; TierHierarchy sorts it.
             if (!uniqueTiers.Contains(allVisualisedItems[index].tier)) {
@@ -50,12 +50,12 @@ public class TierHierarchyQueryData<T> : ITierHierarchyQueryData where T : class
     /// <summary>
     /// recursively go down the name chain and count animation dependencies
     /// </summary>
-    private void GetDependensies(List<TierHierarchyItemData<T>> allitems, TierHierarchyItemData<T> currentItem, ref int tier) {
+    private void CountDependencies(List<TierHierarchyItemData<T>> allitems, TierHierarchyItemData<T> currentItem, ref int tier) {
         tier += currentItem.dependencies.Count;
         for (int i = 0; i < currentItem.dependencies.Count; i++) {
             // The graph must be acyclic, and each dependency must be in allitems exactly once for
             // Single to succeed.
-            GetDependensies(allitems, allitems.Single(x => x.item == currentItem.dependencies[i]), ref tier);
+            CountDependencies(allitems, allitems.Single(x => x.item == currentItem.dependencies[i]), ref tier);
         }
     }
 

@@ -100,8 +100,6 @@ public static class TweenValue {
         if (onFinish != null) {
             onFinish();
         }
-
-        yield break;
     }
 
     public static IEnumerator TweenColor(Color from, Color to, float time, Action<Color> setValue, Action onFinish = null,
