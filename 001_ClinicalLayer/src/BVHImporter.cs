@@ -208,9 +208,10 @@ public class BVHImporter : MonoBehaviour
 
             // End Site blocks have only an OFFSET line and no CHANNELS line, so they are skipped
             // when channel data is read.
-            bool isEndSite = parts.FirstOrDefault() == "End";
+            string keyword = parts.FirstOrDefault();
+            bool isEndSite = keyword == "End";
 
-            if (parts.FirstOrDefault() == "ROOT" || parts.FirstOrDefault() == "JOINT" || isEndSite) // { is on a different line
+            if (keyword == "ROOT" || keyword == "JOINT" || isEndSite) // { is on a different line
             {
                 var currBone = new ImportJoint();
                 currBone.sourceName = isEndSite ? "ENDSITE" : parts[1];

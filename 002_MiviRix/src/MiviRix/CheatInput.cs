@@ -87,10 +87,11 @@ namespace MiviRix
         /// </summary>
         public void Run()
         {
-            if (returningCheatDictionary.ContainsKey(input.text.ToLower().Split(' ')[0]))
+            string commandWord = input.text.ToLower().Split(' ')[0];
+            if (returningCheatDictionary.ContainsKey(commandWord))
             {
                 result.text = "OK!";
-                returningCheatDictionary[input.text.ToLower().Split(' ')[0]].Invoke(input.text.ToLower());
+                returningCheatDictionary[commandWord].Invoke(input.text.ToLower());
                 return;
             }
             if (nonReturningCheatDictionary.ContainsKey(input.text.ToLower()))
